@@ -1,0 +1,12 @@
+/*
+ * Four directions, plus None for when no direction applies.
+ */
+namespace Core {
+	public enum Direction {
+		Up,
+		Down,
+		Left,
+		Right,
+		None
+	}
+}

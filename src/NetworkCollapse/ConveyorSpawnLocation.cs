@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace NetworkCollapse
+{
+    public class ConveyorSpawnLocation : MonoBehaviour
+    {
+        [SerializeField] private GameObject visualMesh;
+        [SerializeField] public Color SpawnerColor;
+        [SerializeField] public int LevelAvailable = 1;
+
+        private void OnEnable()
+        {
+            visualMesh.SetActive(false);
+            Core.Singleton<SpawnManager>.Instance.RegisterConveyorSpawnLocation(transform);
+        }
+    }
+}
