@@ -5,6 +5,7 @@ namespace Core {
 	public enum GrabType {
 		Distance, // Distance between object and grabber
 		Overlap, // Grabber is inside object
-		PointAt // Direction of grabber
+		PointAt, // Direction of grabber
+		None
 	}
 }

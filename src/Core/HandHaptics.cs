@@ -65,6 +65,7 @@ namespace Core
 
         private void OnEnable()
         {
+            InitializeOculusHaptics();
             enabled = false;
         }
 
@@ -143,6 +144,7 @@ namespace Core
 
         public void PlayHaptic(Handedness hand, int force, float time)
         {
+            PlayOculusHaptic(hand, force, time);
         }
 
         public void StopAllHaptics()

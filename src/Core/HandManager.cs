@@ -636,7 +636,7 @@ namespace Core
 			UpdateRightHandVisual();
 		}
 
-		public void UpdateLeftMultiHold(Transform leftTransform, bool isReleasing)
+		public void UpdateLeftMultiHold(Transform leftTransform, bool isReleasing = false)
 		{
 			if (MultiLeftHeld.Contains(leftTransform))
 			{
@@ -671,7 +671,7 @@ namespace Core
 			}
 		}
 
-		public void UpdateRightMultiHold(Transform rightTransform, bool isReleasing)
+		public void UpdateRightMultiHold(Transform rightTransform, bool isReleasing = false)
 		{
 			if (MultiRightHeld.Contains(rightTransform))
 			{

@@ -16,8 +16,6 @@ using Core.Util;
 
 namespace Core
 {
-    public enum Buttons { Trigger, Grip, A, B, X, Y, Menu, Touchpad, Joystick };
-
     public class TeleportManager : Singleton<TeleportManager>
     {
         [SerializeField] private TeleportArc teleportArc;

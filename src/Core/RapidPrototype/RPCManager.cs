@@ -6,7 +6,6 @@
  * RPCManager exists. The values set in the inspector are what Unity serializes into the scene, and
  * the field initializers only supply defaults for a newly added component.
  */
-using Core.System;
 using UnityEngine;
 
 namespace Core.RapidPrototype
