@@ -260,7 +260,6 @@ namespace Core
 
         private void PlayOculusHaptic(Handedness hand, int force, float time)
         {
-            force = GARTEZA_Util.RemapRangeClamped(force, 1, 100, 1, 255);
             if (time == 0)
             {
                 switch (hand)

@@ -288,7 +288,7 @@ namespace Core
         {
             // Acts on press only, not release, and ignores presses while a teleport is already
             // running.
-            if (isPressed && teleportManager.IsTeleporting == false && reticleHitTeleportHotspot != null)
+            if (isPressed && teleportManager != null && teleportManager.IsTeleporting == false && reticleHitTeleportHotspot != null)
             {
                 teleportManager.ReticleHotspotTeleport(reticleHitTeleportHotspot);
             }

@@ -43,8 +43,8 @@ namespace NetworkCollapse
 
         public void UpdatePackageAttributes()
         {
-            EthernetPackageTravelTime = baseEthernetPackageTravelTime + ((levelManager.CurrentDifficultyLevel - 1) * packageTravelTimeDecrement);
-            WifiPackageTravelTime = baseWifiPackageTravelTime + ((levelManager.CurrentDifficultyLevel - 1) * packageTravelTimeDecrement);
+            EthernetPackageTravelTime = baseEthernetPackageTravelTime - ((levelManager.CurrentDifficultyLevel - 1) * packageTravelTimeDecrement);
+            WifiPackageTravelTime = baseWifiPackageTravelTime - ((levelManager.CurrentDifficultyLevel - 1) * packageTravelTimeDecrement);
         }
 
         public void ClearAllPackages()

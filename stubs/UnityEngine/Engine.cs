@@ -353,10 +353,10 @@ namespace UnityEngine
 
         private static void LoadPendingScenes()
         {
-            while (pendingLoads.Count > 0)
+            var loads = pendingLoads.ToArray();
+            pendingLoads.Clear();
+            foreach (var (name, mode) in loads)
             {
-                var (name, mode) = pendingLoads[0];
-                pendingLoads.RemoveAt(0);
                 if (mode == LoadSceneMode.Single)
                     foreach (GameObject g in Objects.Where(g => g.transform.parent == null && !g.keepOnLoad).ToArray())
                         DestroyNow(g);

@@ -32,7 +32,18 @@ namespace UnityEngine
     {
         public float mass = 1f;
         public bool useGravity = true;
-        public bool isKinematic;
+        private bool kinematic;
+        // A body made kinematic stops: it keeps no velocity to resume with when it is made dynamic again.
+        public bool isKinematic
+        {
+            get { return kinematic; }
+            set
+            {
+                kinematic = value;
+                if (value)
+                    velocity = angularVelocity = Vector3.zero;
+            }
+        }
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public float maxAngularVelocity = 7f;
