@@ -153,7 +153,8 @@ public static class Program
         Vector3 eye = Camera.main.transform.position;
         return Object.FindObjectsOfType<GameObject>()
             .Where(g => Bare(g.name).ToLower() == name && (color == null || Label(g).StartsWith(color + " ")))
-            .OrderBy(g => g.GetComponent<BoxCollider>() is BoxCollider b && b.enabled ? 0 : 1)
+            .OrderBy(g => g.GetComponent<BoxCollider>() is BoxCollider b && b.enabled
+                && !(g.GetComponent<Core.RapidPrototype.RPC_Interactable>() is Behaviour i && !i.enabled) ? 0 : 1)
             .ThenBy(g => (g.transform.position - eye).sqrMagnitude)
             .FirstOrDefault();
     }
@@ -240,6 +241,9 @@ public static class Program
             return "[" + picture.name + "]";
         return m.color == default(Color) ? "shown" : Scenes.ColorName(m.color);
     }
+
+    /// <summary>Forgets what an earlier run played (the engine has been reset).</summary>
+    public static void ForgetEvents() { events.Clear(); soundsSeen = hapticsSeen = 0; }
 
     /// <summary>What happened since the last call: log messages, sounds started and haptic pulses.</summary>
     public static List<string> TakeEvents()

@@ -661,7 +661,7 @@ namespace Core
 
 					if (!LeftIsHolding)
 					{
-						LeftIsHoldingWifiPackages = leftTransform.GetComponent<Package>().IsWifiPackage;
+						LeftIsHoldingWifiPackages = leftTransform.GetComponent<Package>() != null && leftTransform.GetComponent<Package>().IsWifiPackage;
 					}
 
 					LeftIsHolding = MultiLeftHeld.Count > 0;
@@ -696,7 +696,7 @@ namespace Core
 
 					if (!RightIsHolding)
 					{
-						RightIsHoldingWifiPackages = rightTransform.GetComponent<Package>().IsWifiPackage;
+						RightIsHoldingWifiPackages = rightTransform.GetComponent<Package>() != null && rightTransform.GetComponent<Package>().IsWifiPackage;
 					}
 
 					RightIsHolding = MultiRightHeld.Count > 0;

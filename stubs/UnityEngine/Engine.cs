@@ -200,6 +200,7 @@ namespace UnityEngine
             public float waitUntil;
             public Coroutine handle;
             public bool done;
+            public int frame = Time.frameCount; // a yield resumes on a later frame than the start
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e)
@@ -328,7 +329,7 @@ namespace UnityEngine
                 if (mb.live && mb.started)
                     Call(mb, "Update");
             foreach (Routine r in routines.ToArray())
-                if (!r.done && !(r.waiting is WaitForEndOfFrame) && Ready(r))
+                if (!r.done && r.frame != Time.frameCount && !(r.waiting is WaitForEndOfFrame) && Ready(r))
                     Advance(r);
             foreach (var inv in invokes.Where(i => i.time <= Time.time + 1e-5f).ToArray())
             {
