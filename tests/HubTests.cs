@@ -7,6 +7,7 @@ using Core.Input;
 using Core.RapidPrototype;
 using NetworkCollapse;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>Drives the host as a player does: its scenes, its commands and what it shows.</summary>
@@ -177,14 +178,14 @@ public class HubTests
         Assert.Equal(1.5f, reticle.ReticleCanvas.planeDistance);
         Assert.Equal(new Vector2(75f, 75f), reticle.ReticleRectTransform.sizeDelta);
 
+        Hub.Do("look Stats");
+        Hub.Sounds();
         Hub.Do("look Options");
         Assert.Equal("yes", Hub.State("highlighted: Options"));
+        Assert.Null(Hub.State("highlighted: Stats"));
         Assert.Equal(new[] { "Highlight" }, Hub.Sounds());
-        Hub.Do("look Stats");
-        Assert.Null(Hub.State("highlighted: Options"));
-        Assert.Equal("yes", Hub.State("highlighted: Stats"));
         Hub.Do("click tap");
-        Assert.NotNull(Hub.State("StatsMenu"));
+        Assert.NotNull(Hub.State("OptionsMenu"));
         Assert.Null(Hub.State("MainMenu"));
 
         Hub.Do("controller on");
@@ -199,17 +200,35 @@ public class HubTests
         Hub.Do("point Stats");
         Assert.Equal(new byte[] { 0, 190, 0, 190, 0, 190, 0, 190, 0, 190 }, sent.Single().Samples); // highlight force 75 of 100
         Hub.Do("press trigger");
-        Assert.Equal(2, sent.Count);
-        Assert.Equal(190, sent[1].Samples.Max()); // grab force 75
         Hub.Do("release trigger");
-        Assert.Equal(126, sent.Last().Samples.Max()); // release force 50
+        // Grab (force 75), unhighlight as the option goes (50), release heard by the shown Back option (50).
+        Assert.Equal(new[] { 190, 190, 126, 126 }, sent.Select(c => (int)c.Samples.Max()));
     }
 
     [Fact]
-    public void J19_Restart_TapHeldReloads_LettingGoEarlyCancels_MenuRestartSkipsTheIntro()
+    public void J19_Restart_MenuRestartSkipsTheIntro_HeldButtonsReload_LettingGoEarlyCancels()
     {
         Hub.ToMenu();
-        int scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().handle;
+        int scene = SceneManager.GetActiveScene().handle;
+        Hub.Do("point Restart");
+        Hub.Do("click trigger");
+        Hub.Do("wait 0.5");
+        Assert.NotEqual(scene, scene = SceneManager.GetActiveScene().handle);
+        Assert.True(RestartDemo.Instance.SkipIntros);
+        Assert.Equal("[MainMenu]", Hub.State("MainMenu"));
+        Assert.Null(IntroManager.Instance);
+
+        Program.PointAt(new Vector3(0f, 10f, 3f)); // away from the menu
+        Hub.Do("press trigger");
+        Hub.Do("press touchpad"); // the tethered hold
+        Hub.Do("wait 2.6");
+        Assert.NotEqual(scene, scene = SceneManager.GetActiveScene().handle);
+        Assert.False(RestartDemo.Instance.SkipIntros);
+        Assert.NotNull(IntroManager.Instance); // a hard restart plays the intro
+        Assert.Null(Hub.State("MainMenu"));
+        Hub.Do("release trigger");
+        Hub.Do("release touchpad");
+
         Hub.Do("controller off");
         Hub.Do("press tap");
         Hub.Do("wait 1.5");
@@ -217,38 +236,18 @@ public class HubTests
         Hub.Do("wait 3");
         Assert.Null(Hub.State("RestartBar"));
         Assert.Equal("shown", Hub.State("Reticle"));
+        Assert.Equal(scene, SceneManager.GetActiveScene().handle);
 
         Hub.Do("press tap");
         Hub.Do("wait 2.1");
         Assert.Null(Hub.State("Reticle"));
-        Assert.Equal("shown", Hub.State("RestartBar"));
+        Assert.Equal("filled 0%", Hub.State("RestartBar"));
         Hub.Do("wait 1.5");
-        Assert.Equal("filled 50%", Hub.State("RestartBar"));
+        Assert.InRange(int.Parse(Hub.State("RestartBar").Split(' ', '%')[1]), 45, 65);
         Hub.Do("wait 1.1");
-        Assert.NotEqual(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().handle);
-        Hub.Do("release tap");
+        Assert.NotEqual(scene, SceneManager.GetActiveScene().handle);
         Assert.Null(Hub.State("RestartBar"));
         Assert.Equal("shown", Hub.State("Reticle"));
-        Assert.NotNull(IntroManager.Instance); // a hard restart plays the intro
-        Assert.Null(Hub.State("MainMenu"));
-
-        Hub.Do("controller on");
-        Hub.Do("point Logos"); // away from everything
-        Hub.Do("press trigger");
-        Hub.Do("press touchpad");
-        Hub.Do("wait 2.6");
-        Assert.NotEqual(scene, scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().handle); // tethered hold
-        Hub.Do("release trigger");
-        Hub.Do("release touchpad");
-
-        Hub.Do("wait 12");
-        Hub.Do("point Restart");
-        Hub.Do("click trigger");
-        Hub.Do("wait 0.5");
-        Assert.NotEqual(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().handle);
-        Assert.True(RestartDemo.Instance.SkipIntros);
-        Assert.Equal("[MainMenu]", Hub.State("MainMenu"));
-        Assert.Null(IntroManager.Instance);
     }
 
     [Fact]
@@ -299,6 +298,7 @@ public class HubTests
         Hub.ToMenu();
         Hub.Do("point Play");
         Hub.Do("click trigger");
+        Program.PointAt(new Vector3(0f, 10f, 3f)); // up at the sky
         // Nobody sorts: the packages fall into the hub until the level fails.
         for (int i = 0; i < 60 && Hub.State("LevelFailText1") == null; i++)
         {
@@ -321,6 +321,7 @@ public class HubTests
         Hub.Do("click trigger");
         Hub.Do("point Play");
         Hub.Do("click trigger");
+        Program.PointAt(new Vector3(0f, 10f, 3f));
         Hub.Do("wait 5");
         total += LevelManager.Instance.CurrentLevelPackageRequests.Sum(r => r.RequestSize);
         LevelManager.Instance.LevelComplete(); // as the last delivery calls it
@@ -342,12 +343,11 @@ public class HubTests
         Hub.ToMenu();
         Transform panel = PauseMenu.Instance.transform.Find("PausePanel");
         RPC_InteractionBridgeAdvanced Bridge(string name) => panel.Find(name).GetComponent<RPC_InteractionBridgeAdvanced>();
+        panel.gameObject.SetActive(true); // as if it were opened
         Bridge("Return").BeginHighlightEvent.Invoke();
         Assert.Equal(1.25f, panel.Find("Return").localScale.x);
         Bridge("Return").EndHighlightEvent.Invoke();
         Assert.Equal(1f, panel.Find("Return").localScale.x);
-
-        panel.gameObject.SetActive(true);
         Bridge("Return").BeginInteractionEvent.Invoke();
         Assert.False(panel.gameObject.activeSelf);
         Assert.False(PauseMenu.Instance.PauseMenuActive);

@@ -113,9 +113,9 @@ public class LevelTests
         Assert.True(until());
     }
 
-    static GameObject Conveyor(string colour)
+    static ConveyorParent Conveyor(string colour)
     {
-        return Object.FindObjectsOfType<ConveyorParent>().Single(c => Scenes.ColorName(c.ConveyorColor) == colour).gameObject;
+        return Object.FindObjectsOfType<ConveyorParent>().Single(c => Scenes.ColorName(c.ConveyorColor) == colour);
     }
 
     [Fact]
@@ -159,8 +159,8 @@ public class LevelTests
         Assert.False(first.IsWifiPackage);
         float scale = first.transform.localScale.x;
         Assert.InRange(scale, 0.4f, 0.9f);
-        ConveyorParent conveyor = Object.FindObjectsOfType<ConveyorParent>().Single(c => c.InConveyorBelt.EndPoint.position.y > 0f
-            && Vector3.Distance(c.PackageSpawner.transform.position, first.transform.position) < 0.5f);
+        ConveyorParent conveyor = Object.FindObjectsOfType<ConveyorParent>()
+            .Single(c => Vector3.Distance(c.PackageSpawner.transform.position, first.transform.position) < 0.5f);
         Assert.NotEqual(conveyor.ConveyorColor, first.PackageColor);
         Assert.Equal(first.PackageColor, first.GetComponent<MeshRenderer>().material.color);
         Assert.Equal(new[] { "Symbol_" + Colour(first) }, first.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Symbol_")).Select(t => t.name));
@@ -252,9 +252,9 @@ public class LevelTests
         Assert.Null(Seen(colour + " conveyor TargetVisual")); // empty hands hide the targets
         Assert.Null(Seen(other + " conveyor TargetVisual"));
         Do("wait 2");
-        ConveyorParent conveyor = Conveyor(colour).GetComponent<ConveyorParent>();
-        Vector3 end = conveyor.OutConveyorBelt.EndPoint.position;
+        Vector3 end = Conveyor(colour).OutConveyorBelt.EndPoint.position; // on its way down the out-conveyor
         Assert.Equal(end.y, p.transform.position.y, 1);
+        Assert.InRange(Vector3.Distance(p.transform.position, end), 1f, 2.9f);
         Do("wait 3");
         // Taken by the despawner: the board and the level's count drop for it, and for any package of that colour
         // dropped meanwhile.
@@ -364,9 +364,8 @@ public class LevelTests
         LevelManager level = Begin(8);
         while (level.CurrentHealth > 0)
             Do("wait 0.2");
-        float failed = Time.time;
         Do("wait 0.2");
-        Assert.Contains("LevelFailed", SoundsSince(failed));
+        Assert.Contains("LevelFailed", SoundsSince(Time.time - 0.5f));
         Assert.NotNull(Seen("LevelFailText1"));
         // Spawning and the belts stop.
         int spawned = spawns.Count;
@@ -435,5 +434,93 @@ public class LevelTests
             Assert.Equal(requests.Sum(r => r.RequestSize), level.CurrentLevelRemainingPackages.Sum());
             level.UpdateDifficultyVariables();
         }
+    }
+
+    [Fact]
+    public void J40_Pools_HandOutInactiveCopiesAndEffectsGoBackToThem()
+    {
+        Begin(11);
+        PoolManager pools = PoolManager.Instance;
+        ObjectPooler[] all = { pools.PackagePool, pools.ConveyorPool, pools.PreviewPackagePool, pools.PFXDissolvePool,
+            pools.PFXWiFiSpawnPool, pools.PFXPackageBurnPool, pools.PFXPackageBlockedPool };
+        foreach (ObjectPooler pool in all)
+        {
+            Assert.Equal(pool.amountToPool, pool.pooledObjects.Distinct().Count());
+            Assert.DoesNotContain(pool.objectToPool, pool.pooledObjects);
+        }
+        Assert.Equal(2, pools.ConveyorPool.pooledObjects.Count(g => g.activeSelf));
+        Assert.False(pools.ConveyorPool.GetPooledObject().activeSelf);
+
+        // Burn, blocked and spawn effects are placed and coloured, and each goes back to its pool.
+        Package p = Packages().Single();
+        p.DestroyedByProtections(true, true);
+        GameObject burn = pools.PFXPackageBurnPool.pooledObjects.Single(g => g.activeSelf);
+        Assert.True(Vector3.Distance(p.transform.position + new Vector3(0f, 0.35f, 0f), burn.transform.position) < 1e-4f);
+        GameObject blocked = pools.PFXPackageBlockedPool.pooledObjects.Single(g => g.activeSelf);
+        Assert.Contains(Object.FindObjectsOfType<ConveyorParent>(), c => Vector3.Distance(c.AntivirusFXSpawnPoint.position, blocked.transform.position) < 1e-4f);
+        GameObject spawn = pools.PFXWiFiSpawnPool.pooledObjects.Single(g => g.activeSelf);
+        Assert.True(Vector3.Distance(p.transform.position, spawn.transform.position) < 1e-4f);
+        Assert.Equal(p.PackageColor, spawn.GetComponent<MeshRenderer>().material.color);
+        Do("wait 2.1");
+        Assert.All(all.Skip(3), pool => Assert.DoesNotContain(pool.pooledObjects, g => g.activeSelf));
+
+        // With every copy out a pool hands out nothing, until one comes back.
+        var taken = new List<GameObject>();
+        for (int i = 0; i < 10; i++)
+        {
+            GameObject g = pools.PFXDissolvePool.GetPooledObject();
+            Assert.DoesNotContain(g, taken);
+            g.SetActive(true);
+            taken.Add(g);
+        }
+        Assert.Null(pools.PFXDissolvePool.GetPooledObject());
+        Do("wait 2.1");
+        Assert.NotNull(pools.PFXDissolvePool.GetPooledObject());
+    }
+
+    [Fact]
+    public void J41_PackageWarning_ScalesWithDistanceAndPackageSize()
+    {
+        Begin(12);
+        Do("wait 3");
+        Vector3 eye = Camera.main.transform.position;
+        var scales = new List<float>();
+        foreach (Package p in Packages())
+        {
+            p.TogglePackageUI(true, false, false);
+            Transform ui = p.GetComponentInChildren<PackageUIControl>().transform;
+            // 1 at 1.5 m up to 1.75 at 7 m, plus 1 for the smallest package down to 0 for the largest.
+            float far = Mathf.Clamp01((Vector3.Distance(ui.position, eye) - 1.5f) / 5.5f);
+            float big = Mathf.Clamp01((p.transform.localScale.x - 0.4f) / 0.5f);
+            Assert.Equal(1f + 0.75f * far + 1f - big, ui.localScale.x, 3);
+            scales.Add(ui.localScale.x);
+        }
+        Assert.True(scales.Distinct().Count() >= 2);
+        Do("wait 1.1");
+        Assert.DoesNotContain(Program.State().Keys, k => k.EndsWith("HandFull"));
+    }
+
+    [Fact]
+    public void J42_ConveyorAlerts_PlayTheAlertThenTheVoiceLineOncePerLevel()
+    {
+        LevelManager level = Begin(13);
+        ConveyorParent conveyor = Object.FindObjectsOfType<ConveyorParent>().First();
+        float start = Time.time;
+        conveyor.PlayDOSAlert();
+        Do("wait 2.5");
+        conveyor.PlayDOSAlert();
+        conveyor.PlayDOSEndedAlert();
+        Do("wait 6");
+        List<AudioPlay> alerts = AudioSource.Played.Where(a => a.Source == conveyor.ConveyorAudioSource).ToList();
+        Assert.Equal(new[] { "VirusAlert", "VO_DOSDetected", "VO_DOSNeutralized" }, alerts.Select(a => a.Clip.name));
+        Assert.InRange(alerts[1].Time - start, 1.75f, 1.85f); // after the 1.5 s alert, 0.25 s apart
+        Assert.InRange(alerts[2].Time - start, 7.5f, 7.6f);
+
+        // A new level plays them again.
+        level.LevelQuitEarly();
+        Do("wait 2", "point Play", "click trigger", "wait 3");
+        Assert.True(conveyor.gameObject.activeSelf);
+        conveyor.PlayDOSAlert();
+        Assert.Equal("VirusAlert", AudioSource.Played.Last(a => a.Source == conveyor.ConveyorAudioSource).Clip.name);
     }
 }

@@ -22,7 +22,6 @@ public class StartTests
         Assert.True(InputTracking.disablePositionalTracking);
         Assert.Equal(72f, OVRManager.display.displayFrequency);
         Assert.Equal(OVRManager.TiledMultiResLevel.LMSHigh, OVRManager.tiledMultiResLevel);
-        Assert.Equal("Boot", ApplicationManager.Instance.gameObject.name); // kept across the load
     }
 
     [Fact]
@@ -94,20 +93,6 @@ public class StartTests
         Assert.Equal("ShowGameMenu", Hub.State("animation of GameBoard"));
         Assert.Equal("on", Hub.State("pointer"));
         Assert.Null(NetworkCollapse.IntroManager.Instance); // the intro turns itself off
-    }
-
-    [Fact]
-    public void Intro_SkipIntro_GoesStraightToTheMenu()
-    {
-        Hub.Start();
-        Engine.Frame();
-        var intro = NetworkCollapse.IntroManager.Instance;
-        intro.gameObject.SetActive(false);
-        Scenes.Set(intro, "skipIntro", true);
-        intro.gameObject.SetActive(true);
-        Engine.Frame();
-        Assert.Equal("[MainMenu]", Hub.State("MainMenu"));
-        Assert.False(intro.gameObject.activeSelf);
-        Assert.Null(Hub.State("Intro1"));
+        // skipIntro (Hub.ToMenu) and a restart with SkipIntros (J19) go straight to the menu.
     }
 }

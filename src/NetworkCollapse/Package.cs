@@ -431,7 +431,7 @@ namespace NetworkCollapse
             float despawnTime = packageManager.WifiPackageDespawnTime;
             while (t < 1.0f)
             {
-                t += Time.fixedDeltaTime / despawnTime;
+                t += Time.deltaTime / despawnTime;
                 thisRBD.AddForce(Physics.gravity * -0.4f);
                 yield return null;
             }
