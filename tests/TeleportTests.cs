@@ -17,7 +17,7 @@ public class TeleportTests
 
     static Material Tint(string name, float alpha)
     {
-        Material m = Rig.Mat(name);
+        Material m = Scenes.Mat(name);
         m.SetColor("_TintColor", new Color(1f, 1f, 1f, alpha));
         return m;
     }
@@ -26,7 +26,7 @@ public class TeleportTests
     {
         var go = new GameObject(name);
         go.transform.position = position;
-        go.AddComponent<MeshRenderer>().sharedMaterial = Rig.Mat(name);
+        go.AddComponent<MeshRenderer>().sharedMaterial = Scenes.Mat(name);
         go.AddComponent<BoxCollider>().size = size;
         return go.AddComponent<T>();
     }
@@ -54,7 +54,7 @@ public class TeleportTests
             manager = new GameObject("TeleportManager").AddComponent<TeleportManager>();
             var teleportArc = new GameObject("TeleportArc").AddComponent<TeleportArc>();
             arc = teleportArc.GetComponent<LineRenderer>();
-            arc.sharedMaterial = Rig.Mat("Arc");
+            arc.sharedMaterial = Scenes.Mat("Arc");
             Scenes.Set(manager, "teleportArc", teleportArc);
             Scenes.Set(manager, "TeleportHandedness", Handedness.Right);
             Scenes.Set(manager, "MobileTeleportButton", Buttons.Touchpad);
@@ -64,7 +64,7 @@ public class TeleportTests
             manager.ZoneMobileHighlightedMaterial = Tint("ZoneHighlighted", 1f);
             manager.HotspotMobileVisibleMaterial = Tint("HotspotVisible", 0.5f);
             manager.HotspotMobileHighlightedMaterial = Tint("HotspotHighlighted", 1f);
-            manager.HotspotMobileInvalidMaterial = Rig.Mat("Invalid");
+            manager.HotspotMobileInvalidMaterial = Scenes.Mat("Invalid");
             manager.DestinationMarker = Marker("DestinationMarker");
             manager.InvalidMarker = Marker("InvalidMarker");
             var wall = new GameObject("Wall");
