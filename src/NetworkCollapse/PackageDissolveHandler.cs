@@ -1,39 +1,18 @@
 /*
- * The pooled dissolve effect of a delivered wifi package: SetPSimVars places it at the package,
- * gives it the package's scale and tints its renderers with the package colour; once its lifetime
- * has passed since it was activated it deactivates itself, so its pool can hand it out again.
+ * The pooled dissolve effect of a delivered wifi package: like the other pooled effects it is
+ * tinted with the package colour and deactivates itself after its lifetime; SetPSimVars places it
+ * at the package and gives it the package's scale.
  */
 using UnityEngine;
 
 namespace NetworkCollapse
 {
-    public class PackageDissolveHandler : MonoBehaviour
+    public class PackageDissolveHandler : PFXHandler
     {
-        [SerializeField] private float lifetime = 2f;
-
-        private float endTime;
-
-        private void OnEnable()
-        {
-            endTime = Time.time + lifetime;
-        }
-
-        private void Update()
-        {
-            if (Time.time >= endTime)
-            {
-                gameObject.SetActive(false);
-            }
-        }
-
         public void SetPSimVars(Vector3 position, Vector3 scale, Color color)
         {
-            transform.position = position;
+            SetPSimVars(position, transform.rotation, color);
             transform.localScale = scale;
-            foreach (Renderer r in GetComponentsInChildren<Renderer>())
-            {
-                r.material.color = color;
-            }
         }
     }
 }
