@@ -198,7 +198,6 @@ namespace UnityEngine
             public Stack<IEnumerator> stack = new Stack<IEnumerator>();
             public object waiting;
             public float waitUntil;
-            public Coroutine handle;
             public bool done;
             public int frame = Time.frameCount; // a yield resumes on a later frame than the start
         }
@@ -206,11 +205,10 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e)
         {
             var r = new Routine { owner = owner, root = e };
-            r.handle = new Coroutine { routine = e };
             r.stack.Push(e);
             routines.Add(r);
             Advance(r);
-            return r.handle;
+            return new Coroutine();
         }
 
         internal static void StopCoroutines(MonoBehaviour owner, IEnumerator e)
@@ -227,10 +225,7 @@ namespace UnityEngine
             switch (r.waiting)
             {
                 case WaitForSeconds _: return Time.time >= r.waitUntil - 1e-5f;
-                case WaitForSecondsRealtime _: return Time.unscaledTime >= r.waitUntil - 1e-5f;
                 case WaitUntil u: return u.predicate();
-                case WaitWhile w: return !w.predicate();
-                case Coroutine c: return c.finished;
                 default: return true;
             }
         }
@@ -259,7 +254,6 @@ namespace UnityEngine
                     if (r.stack.Count == 0)
                     {
                         r.done = true;
-                        r.handle.finished = true;
                         routines.Remove(r);
                         return;
                     }
@@ -274,8 +268,6 @@ namespace UnityEngine
                 r.waiting = y;
                 if (y is WaitForSeconds w)
                     r.waitUntil = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime wr)
-                    r.waitUntil = Time.unscaledTime + wr.seconds;
                 if (y is WaitUntil u && u.predicate())
                     r.waiting = null;
                 return;
@@ -286,7 +278,6 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) { invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method)); }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method) { return invokes.Any(i => i.owner == (object)owner && i.method == method); }
 
         // ---- the frame ----
 
@@ -329,7 +320,7 @@ namespace UnityEngine
                 if (mb.live && mb.started)
                     Call(mb, "Update");
             foreach (Routine r in routines.ToArray())
-                if (!r.done && r.frame != Time.frameCount && !(r.waiting is WaitForEndOfFrame) && Ready(r))
+                if (!r.done && r.frame != Time.frameCount && Ready(r))
                     Advance(r);
             foreach (var inv in invokes.Where(i => i.time <= Time.time + 1e-5f).ToArray())
             {
@@ -340,9 +331,6 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Live())
                 if (mb.live && mb.started)
                     Call(mb, "LateUpdate");
-            foreach (Routine r in routines.ToArray())
-                if (!r.done && r.waiting is WaitForEndOfFrame)
-                    Advance(r);
             foreach (var d in destroyQueue.Where(d => d.time <= Time.time + 1e-5f).ToArray())
             {
                 destroyQueue.Remove(d);
@@ -384,14 +372,11 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             unscaledTime += dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
@@ -399,7 +384,7 @@ namespace UnityEngine
 
         internal static void ResetState()
         {
-            time = deltaTime = fixedTime = unscaledTime = unscaledDeltaTime = 0f;
+            time = deltaTime = fixedTime = unscaledTime = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;
@@ -408,11 +393,7 @@ namespace UnityEngine
 
     public class YieldInstruction { }
 
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal IEnumerator routine;
-        internal bool finished;
-    }
+    public sealed class Coroutine : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
@@ -420,26 +401,10 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public sealed class WaitUntil : YieldInstruction
     {
         internal readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-    }
-
-    public sealed class WaitWhile : YieldInstruction
-    {
-        internal readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
     }
 }
 
@@ -452,14 +417,9 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
         public int handle { get; internal set; }
         public bool isLoaded { get { return handle != 0; } }
-        public bool IsValid() { return handle != 0; }
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public static class SceneManager
     {

@@ -141,7 +141,5 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) { return Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name); }
-
-        public static GameObject FindWithTag(string tag) { return Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
     }
 }

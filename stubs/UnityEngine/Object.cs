@@ -17,8 +17,6 @@ namespace UnityEngine
         public virtual string name { get; set; }
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return instanceId; }
-
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         private static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
@@ -46,8 +44,6 @@ namespace UnityEngine
             Engine.QueueDestroy(obj, Time.time + t);
         }
 
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -69,28 +65,12 @@ namespace UnityEngine
                 .SelectMany(g => g.components).Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray<Object>();
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false); }
+        /// <summary>A copy under the parent, keeping the original's local position, rotation and scale.</summary>
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
 
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-        {
-            return (T)Clone(original, parent, instantiateInWorldSpace);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = (T)Clone(original, null, false);
-            Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return copy;
-        }
-
-        private static Object Clone(Object original, Transform parent, bool worldSpace)
+        private static Object Clone(Object original, Transform parent)
         {
             if (IsNull(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -108,7 +88,7 @@ namespace UnityEngine
                         CopyFields(c, (Component)pair.Value, map);
                 copy.name = source.name + "(Clone)";
                 if (parent != null)
-                    copy.transform.SetParent(parent, worldSpace);
+                    copy.transform.SetParent(parent, false);
             }
             finally
             {

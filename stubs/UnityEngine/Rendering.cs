@@ -148,7 +148,7 @@ namespace UnityEngine
             get
             {
                 foreach (Camera c in Engine.AllComponents<Camera>())
-                    if (c.enabled && c.CompareTag("MainCamera"))
+                    if (c.enabled && c.gameObject.CompareTag("MainCamera"))
                         return c;
                 return null;
             }
