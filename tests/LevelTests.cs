@@ -20,7 +20,7 @@ public class LevelTests
     {
         foreach (string c in commands)
         {
-            Assert.Null(Program.Run(c.Split(' ')));
+            Hub.Do(c);
             PackageSpawner[] spawners = Object.FindObjectsOfType<PackageSpawner>();
             var now = new HashSet<Package>(Packages().Where(p => spawners.Any(s => Vector3.Distance(s.transform.position, p.transform.position) < 0.45f)));
             foreach (Package p in now.Except(atSpawner))
@@ -28,9 +28,6 @@ public class LevelTests
             atSpawner = now;
         }
     }
-
-    /// <summary>What the host shows the player under a name, or null when it is not shown.</summary>
-    static string Seen(string key) { return Program.State().TryGetValue(key, out string v) ? v : null; }
 
     static List<string> SoundsSince(float time)
     {
@@ -56,7 +53,7 @@ public class LevelTests
         UnityEngine.Random.InitState(seed);
         spawns.Clear();
         atSpawner.Clear();
-        ClickUntil(() => Seen("MainMenu") != null);
+        ClickUntil(() => Hub.State("MainMenu") != null);
         for (int d = 1; d < difficulty; d++)
             LevelManager.Instance.UpdateDifficultyVariables();
         Do("point Play", "click trigger");
@@ -123,32 +120,32 @@ public class LevelTests
     {
         LevelManager level = Play(3);
         Do("wait 0.3");
-        Assert.StartsWith("black", Seen("screen fade"));
+        Assert.StartsWith("black", Hub.State("screen fade"));
         Do("wait 0.5");
-        Assert.Null(Seen("MainMenu"));
-        Assert.Equal("\"20\"", Seen("Health"));
-        Assert.Equal("\"Level 1\"", Seen("LevelText"));
+        Assert.Null(Hub.State("MainMenu"));
+        Assert.Equal("\"20\"", Hub.State("Health"));
+        Assert.Equal("\"Level 1\"", Hub.State("LevelText"));
         List<PackageRequest> requests = level.CurrentLevelPackageRequests;
         Assert.Equal(2, requests.Count);
         foreach (PackageRequest r in requests)
-            Assert.Equal("\"" + r.RequestSize + "\"", Seen("Count_" + Scenes.ColorName(r.PackageColor)));
-        Assert.Null(Seen("Request_green"));
+            Assert.Equal("\"" + r.RequestSize + "\"", Hub.State("Count_" + Scenes.ColorName(r.PackageColor)));
+        Assert.Null(Hub.State("Request_green"));
         foreach (string colour in new[] { "red", "blue" })
         {
             GameObject spot = GameObject.Find("ConveyorSpawn_" + colour);
             Assert.Equal(spot.transform.position, Conveyor(colour).transform.position);
-            Assert.Equal("[Arrow_" + colour + "]", Seen(colour + " conveyor SlideArrow"));
+            Assert.Equal("[Arrow_" + colour + "]", Hub.State(colour + " conveyor SlideArrow"));
         }
         Assert.Equal(2, Object.FindObjectsOfType<ConveyorParent>().Length);
 
         Do("wait 2");
-        Assert.Null(Seen("screen fade"));
-        Assert.NotNull(Seen("Level1Text1"));
+        Assert.Null(Hub.State("screen fade"));
+        Assert.NotNull(Hub.State("Level1Text1"));
         Assert.Contains("VO_Level1_1", SoundsSince(0f));
         Do("wait 3");
         Assert.Empty(Packages()); // the spawners wait for the windows
         ClickUntil(() => Packages().Any());
-        Assert.Null(Seen("Level1Text2"));
+        Assert.Null(Hub.State("Level1Text2"));
     }
 
     [Fact]
@@ -180,7 +177,7 @@ public class LevelTests
         float quickened = Time.time;
         int open = level.CurrentLevelRemainingPackages.FindIndex(n => n > 0);
         Color last = level.CurrentLevelPackageRequests.Single(r => r.RequestIndex == open).PackageColor;
-        Deliver(() => Seen("LevelCompleteText1") != null);
+        Deliver(() => Hub.State("LevelCompleteText1") != null);
         List<float> times = spawns.Where(s => s.colour == last).Select(s => s.time).ToList();
         List<(float at, float gap)> gaps = times.Skip(1).Zip(times, (b, a) => (b, b - a)).ToList();
         Assert.All(gaps.Where(g => g.at < quickened), g => Assert.InRange(g.gap, 1.4f, 2.2f));
@@ -199,25 +196,25 @@ public class LevelTests
         Assert.Contains(SoundsSince(start), s => s.StartsWith("GunSuck"));
         VacuumGun gun = Object.FindObjectOfType<VacuumGun>();
         Assert.Equal(first.PackageColor, gun.GetComponentInChildren<PreviewPackage>().PreviewColor);
-        Assert.Equal("[Bar_" + Colour(first) + "]", Seen("Slot1"));
-        Assert.Equal("shown", Seen("WifiSymbol"));
-        Assert.Null(Seen("WiredSymbol"));
+        Assert.Equal("[Bar_" + Colour(first) + "]", Hub.State("Slot1"));
+        Assert.Equal("shown", Hub.State("WifiSymbol"));
+        Assert.Null(Hub.State("WiredSymbol"));
 
         Package last = null;
         for (int i = 2; i <= 5; i++)
             last = Grab(p => p.IsWifiPackage);
         Assert.Equal(5, HandManager.Instance.MultiRightHeld.Count);
-        Assert.Equal("[Bar_" + Colour(last) + "]", Seen("Slot5"));
+        Assert.Equal("[Bar_" + Colour(last) + "]", Hub.State("Slot5"));
         start = Time.time;
         Package sixth = Grab(p => p.IsWifiPackage);
         Assert.False(Held(sixth));
-        Assert.Equal("\"Hand full\"", Seen(Colour(sixth) + " package HandFull"));
+        Assert.Equal("\"Hand full\"", Hub.State(Colour(sixth) + " package HandFull"));
         Assert.Contains("Incorrect", SoundsSince(start));
 
         start = Time.time;
         Package wired = Grab(p => !p.IsWifiPackage);
         Assert.False(Held(wired));
-        Assert.Equal("\"Type mismatch\"", Seen(Colour(wired) + " package TypeMismatch"));
+        Assert.Equal("\"Type mismatch\"", Hub.State(Colour(wired) + " package TypeMismatch"));
         Assert.Contains("Incorrect", SoundsSince(start));
     }
 
@@ -225,32 +222,32 @@ public class LevelTests
     public void J29_Deliver_SendsAPackageDownItsConveyorAndWarnsAtAWrongTarget()
     {
         LevelManager level = Begin(4);
-        Assert.Null(Seen("red conveyor TargetVisual"));
+        Assert.Null(Hub.State("red conveyor TargetVisual"));
         Package p = Grab();
         string colour = Colour(p), other = colour == "red" ? "blue" : "red";
-        Assert.Equal("white 91%", Seen(colour + " conveyor TargetVisual"));
-        Assert.Equal("white 91%", Seen(other + " conveyor TargetVisual"));
-        Assert.Null(Seen(colour + " conveyor WifiTargetVisual"));
+        Assert.Equal("white 91%", Hub.State(colour + " conveyor TargetVisual"));
+        Assert.Equal("white 91%", Hub.State(other + " conveyor TargetVisual"));
+        Assert.Null(Hub.State(colour + " conveyor WifiTargetVisual"));
 
         Do("point " + other + " Target");
-        Assert.Equal(other, Seen(other + " conveyor TargetVisual"));
+        Assert.Equal(other, Hub.State(other + " conveyor TargetVisual"));
         float start = Time.time;
         Do("click trigger");
         Assert.True(Held(p));
-        Assert.Equal("shown", Seen(other + " conveyor IncorrectIcon"));
+        Assert.Equal("shown", Hub.State(other + " conveyor IncorrectIcon"));
         Assert.Contains("Incorrect", SoundsSince(start));
         Do("wait 1.1");
-        Assert.Null(Seen(other + " conveyor IncorrectIcon"));
+        Assert.Null(Hub.State(other + " conveyor IncorrectIcon"));
 
-        int board = int.Parse(Seen("Count_" + colour).Trim('"')), health = level.CurrentHealth;
+        int board = int.Parse(Hub.State("Count_" + colour).Trim('"')), health = level.CurrentHealth;
         Do("point " + colour + " Target");
-        Assert.Equal(colour, Seen(colour + " conveyor TargetVisual"));
+        Assert.Equal(colour, Hub.State(colour + " conveyor TargetVisual"));
         start = Time.time;
         Do("click trigger");
         Assert.Contains(SoundsSince(start), s => s.StartsWith("GunBlow"));
-        Assert.Equal("[Bar_empty]", Seen("Slot1"));
-        Assert.Null(Seen(colour + " conveyor TargetVisual")); // empty hands hide the targets
-        Assert.Null(Seen(other + " conveyor TargetVisual"));
+        Assert.Equal("[Bar_empty]", Hub.State("Slot1"));
+        Assert.Null(Hub.State(colour + " conveyor TargetVisual")); // empty hands hide the targets
+        Assert.Null(Hub.State(other + " conveyor TargetVisual"));
         Do("wait 2");
         Vector3 end = Conveyor(colour).OutConveyorBelt.EndPoint.position; // on its way down the out-conveyor
         Assert.Equal(end.y, p.transform.position.y, 1);
@@ -259,7 +256,7 @@ public class LevelTests
         // Taken by the despawner: the board and the level's count drop for it, and for any package of that colour
         // dropped meanwhile.
         int dropped = health - level.CurrentHealth;
-        Assert.Equal(board - 1 - dropped, int.Parse(Seen("Count_" + colour).Trim('"')));
+        Assert.Equal(board - 1 - dropped, int.Parse(Hub.State("Count_" + colour).Trim('"')));
         Assert.Equal(board - 1 - dropped, level.CurrentLevelRemainingPackages[p.PackageIndex]);
     }
 
@@ -270,7 +267,7 @@ public class LevelTests
         Package first = Packages().Single();
         Assert.True(first.IsWifiPackage); // the level where wifi comes in starts with the wifi spawner
         string colour = Colour(first);
-        int board = int.Parse(Seen("Count_" + colour).Trim('"'));
+        int board = int.Parse(Hub.State("Count_" + colour).Trim('"'));
         // Unheld, it flies to the receiver above the hub and costs 1 health there.
         Vector3 receiver = GameObject.Find("WifiReceiver").transform.position;
         float distance = Vector3.Distance(first.transform.position, receiver);
@@ -279,11 +276,11 @@ public class LevelTests
         while (level.CurrentHealth == 20)
             Do("wait 0.1");
         Assert.True(Vector3.Distance(first.transform.position, receiver) < 1.5f);
-        Assert.Equal("\"" + (board - 1) + "\"", Seen("Count_" + colour));
+        Assert.Equal("\"" + (board - 1) + "\"", Hub.State("Count_" + colour));
 
         Package p = Grab(q => q.IsWifiPackage);
-        Assert.Equal("white 91%", Seen(colour + " conveyor WifiTargetVisual"));
-        Assert.Null(Seen(colour + " conveyor TargetVisual"));
+        Assert.Equal("white 91%", Hub.State(colour + " conveyor WifiTargetVisual"));
+        Assert.Null(Hub.State(colour + " conveyor TargetVisual"));
         Do("point " + colour + " WifiTarget");
         float shot = Time.time;
         Do("click trigger");
@@ -299,7 +296,7 @@ public class LevelTests
         PackageDissolveHandler dissolve = Object.FindObjectOfType<PackageDissolveHandler>();
         Assert.Equal(p.PackageColor, dissolve.GetComponent<MeshRenderer>().material.color);
         int dropped = 19 - level.CurrentHealth; // only the wifi spawner has sent packages yet
-        Assert.Equal("\"" + (board - 2 - dropped) + "\"", Seen("Count_" + colour));
+        Assert.Equal("\"" + (board - 2 - dropped) + "\"", Hub.State("Count_" + colour));
     }
 
     [Fact]
@@ -307,13 +304,13 @@ public class LevelTests
     {
         LevelManager level = Begin(6);
         Package first = Packages().Single();
-        int board = int.Parse(Seen("Count_" + Colour(first)).Trim('"'));
+        int board = int.Parse(Hub.State("Count_" + Colour(first)).Trim('"'));
         while (level.CurrentHealth == 20)
             Do("wait 0.1");
         Assert.False(first.GetComponent<RPC_Pickup>().enabled);
         Assert.Equal("grey", Scenes.ColorName(first.GetComponent<MeshRenderer>().material.color));
-        Assert.Equal("\"19\"", Seen("Health"));
-        Assert.Equal("\"" + (board - 1) + "\"", Seen("Count_" + Colour(first)));
+        Assert.Equal("\"19\"", Hub.State("Health"));
+        Assert.Equal("\"" + (board - 1) + "\"", Hub.State("Count_" + Colour(first)));
         Assert.Contains("PackageDropped", SoundsSince(Time.time - 0.1f));
 
         var lowHealth = new List<int>();
@@ -326,7 +323,7 @@ public class LevelTests
         }
         Assert.Equal(new[] { 7, 3 }, lowHealth);
         Do("wait 0.2");
-        Assert.NotNull(Seen("LevelFailText1"));
+        Assert.NotNull(Hub.State("LevelFailText1"));
     }
 
     [Fact]
@@ -334,28 +331,28 @@ public class LevelTests
     {
         LevelManager level = Begin(7);
         float start = Time.time;
-        Deliver(() => Seen("LevelCompleteText1") != null);
-        Assert.Equal("\"0\"", Seen("Count_red"));
-        Assert.Equal("\"0\"", Seen("Count_blue"));
+        Deliver(() => Hub.State("LevelCompleteText1") != null);
+        Assert.Equal("\"0\"", Hub.State("Count_red"));
+        Assert.Equal("\"0\"", Hub.State("Count_blue"));
         Assert.Contains("LevelSuccess", SoundsSince(start));
-        ClickUntil(() => Seen("MainMenu") != null);
+        ClickUntil(() => Hub.State("MainMenu") != null);
         Do("wait 1.5");
-        Assert.Equal("[MainMenu_LevelCompleted]", Seen("MainMenu"));
-        Assert.Null(Seen("RequestBoard"));
-        Assert.Null(Seen("Health"));
-        Assert.Null(Seen("screen fade"));
+        Assert.Equal("[MainMenu_LevelCompleted]", Hub.State("MainMenu"));
+        Assert.Null(Hub.State("RequestBoard"));
+        Assert.Null(Hub.State("Health"));
+        Assert.Null(Hub.State("screen fade"));
         Assert.Empty(Packages());
         Assert.Empty(Object.FindObjectsOfType<ConveyorParent>());
         Assert.Empty(HandManager.Instance.MultiRightHeld);
         Do("point Stats", "click trigger");
-        Assert.Equal("\"Levels Completed: 1\"", Seen("Stat3"));
+        Assert.Equal("\"Levels Completed: 1\"", Hub.State("Stat3"));
         Assert.Equal(2, level.CurrentDifficultyLevel);
 
         Do("point Back", "click trigger", "point Play", "click trigger", "wait 3");
-        Assert.Equal("\"Level 2\"", Seen("LevelText"));
-        Assert.NotNull(Seen("Count_green"));
+        Assert.Equal("\"Level 2\"", Hub.State("LevelText"));
+        Assert.NotNull(Hub.State("Count_green"));
         Assert.Equal(3, Object.FindObjectsOfType<ConveyorParent>().Length);
-        Assert.NotNull(Seen("Level2Text1"));
+        Assert.NotNull(Hub.State("Level2Text1"));
     }
 
     [Fact]
@@ -366,7 +363,7 @@ public class LevelTests
             Do("wait 0.2");
         Do("wait 0.2");
         Assert.Contains("LevelFailed", SoundsSince(Time.time - 0.5f));
-        Assert.NotNull(Seen("LevelFailText1"));
+        Assert.NotNull(Hub.State("LevelFailText1"));
         // Spawning and the belts stop.
         int spawned = spawns.Count;
         Package[] onBelts = Packages().Where(p => Mathf.Abs(p.transform.position.y - 1.2f) < 0.01f).ToArray();
@@ -376,21 +373,21 @@ public class LevelTests
         Assert.Equal(where, onBelts.Select(p => p.transform.position));
         Assert.All(onBelts, p => Assert.False(p.GetComponent<RPC_Pickup>().enabled));
 
-        ClickUntil(() => Seen("MainMenu") != null);
+        ClickUntil(() => Hub.State("MainMenu") != null);
         Do("wait 1.5");
-        Assert.Equal("[MainMenu_LevelFailed]", Seen("MainMenu"));
-        Assert.Null(Seen("RequestBoard"));
+        Assert.Equal("[MainMenu_LevelFailed]", Hub.State("MainMenu"));
+        Assert.Null(Hub.State("RequestBoard"));
         Assert.Empty(Packages());
         Assert.Empty(Object.FindObjectsOfType<ConveyorParent>());
         Do("point Stats", "click trigger");
-        Assert.Equal("\"Levels Failed: 1\"", Seen("Stat4"));
-        Assert.Equal("\"Packages Dropped: 20\"", Seen("Stat2"));
+        Assert.Equal("\"Levels Failed: 1\"", Hub.State("Stat4"));
+        Assert.Equal("\"Packages Dropped: 20\"", Hub.State("Stat2"));
         Assert.Equal(1, level.CurrentDifficultyLevel);
 
         // Played again: full health, and level 1's windows are not shown twice.
         Do("point Back", "click trigger", "point Play", "click trigger", "wait 3");
-        Assert.Equal("\"20\"", Seen("Health"));
-        Assert.Null(Seen("Level1Text1"));
+        Assert.Equal("\"20\"", Hub.State("Health"));
+        Assert.Null(Hub.State("Level1Text1"));
     }
 
     [Fact]
@@ -401,18 +398,18 @@ public class LevelTests
         GameObject quit = Object.FindObjectOfType<PauseMenu>().GetComponentsInChildren<PauseButton>(true).Single(b => b.name == "QuitLevel").gameObject;
         quit.GetComponent<RPC_InteractionBridgeAdvanced>().BeginInteractionEvent.Invoke();
         Do("wait 0.3");
-        Assert.NotNull(Seen("screen fade"));
+        Assert.NotNull(Hub.State("screen fade"));
         Do("wait 1.5");
-        Assert.NotNull(Seen("MainMenu"));
-        Assert.Null(Seen("RequestBoard"));
-        Assert.Null(Seen("held packages"));
-        Assert.Equal("[Bar_empty]", Seen("Slot1"));
+        Assert.NotNull(Hub.State("MainMenu"));
+        Assert.Null(Hub.State("RequestBoard"));
+        Assert.Null(Hub.State("held packages"));
+        Assert.Equal("[Bar_empty]", Hub.State("Slot1"));
         Assert.Empty(Packages());
         Assert.Empty(Object.FindObjectsOfType<ConveyorParent>());
         Assert.Equal(1, level.CurrentDifficultyLevel);
 
         Do("point Play", "click trigger", "wait 3");
-        Assert.Equal("\"Level 1\"", Seen("LevelText"));
+        Assert.Equal("\"Level 1\"", Hub.State("LevelText"));
         Assert.Equal(2, Object.FindObjectsOfType<ConveyorParent>().Length);
     }
 

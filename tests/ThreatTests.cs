@@ -44,7 +44,7 @@ public class ThreatTests
     {
         foreach (string c in commands)
         {
-            Assert.Null(Program.Run(c.Split(' ')));
+            Hub.Do(c);
             heard.AddRange(Program.TakeEvents());
             foreach (Package p in active.Keys.Where(p => !p.gameObject.activeInHierarchy).ToList())
                 active.Remove(p);
@@ -74,12 +74,10 @@ public class ThreatTests
     /// <summary>Points at the named object until the pointer rests on it (a passing package may be in the way).</summary>
     static void PointAt(string name)
     {
-        for (int i = 0; i < 30 && Seen("pointing at") != Program.Label(Program.Find(name)); i++)
+        for (int i = 0; i < 30 && Hub.State("pointing at") != Program.Label(Program.Find(name)); i++)
             Do("point " + name);
-        Assert.Equal(Program.Label(Program.Find(name)), Seen("pointing at"));
+        Assert.Equal(Program.Label(Program.Find(name)), Hub.State("pointing at"));
     }
-
-    static string Seen(string key) { return Program.State().TryGetValue(key, out string v) ? v : null; }
 
     /// <summary>Aims at a package and pulls the trigger as a player would try to grab it; true if it was held.</summary>
     static bool TryGrab(Package p)
@@ -125,8 +123,8 @@ public class ThreatTests
         string c = WaitFor("sound: VirusAlert [");
         PointAt(c + " FirewallButton");
         Do("click trigger");
-        Assert.Equal("shown", Seen(c + " conveyor Firewall"));
-        Assert.Null(Seen(c + " conveyor FirewallPreview"));
+        Assert.Equal("shown", Hub.State(c + " conveyor Firewall"));
+        Assert.Null(Hub.State(c + " conveyor FirewallPreview"));
         int before = arrived.Count, heardBefore = heard.Count;
         WaitFor("sound: Sizzle");
         Vector3 wall = Program.Find(c + " Firewall").transform.position;
@@ -141,11 +139,11 @@ public class ThreatTests
         Assert.Equal(requested - level.CurrentLevelRemainingPackages.Sum(), 60 - level.CurrentHealth);
 
         // Deployed on another conveyor, it leaves the first.
-        string other = Scenes.Colors.Keys.First(k => k != c && Seen(k + " conveyor PanelCollider") != null);
+        string other = Scenes.Colors.Keys.First(k => k != c && Hub.State(k + " conveyor PanelCollider") != null);
         PointAt(other + " FirewallButton");
         Do("click trigger");
-        Assert.Equal("shown", Seen(other + " conveyor Firewall"));
-        Assert.Null(Seen(c + " conveyor Firewall"));
+        Assert.Equal("shown", Hub.State(other + " conveyor Firewall"));
+        Assert.Null(Hub.State(c + " conveyor Firewall"));
     }
 
     /// <summary>Waits for the pictures the conveyor's scanner shows until `done`, noting each with its time.</summary>
@@ -155,7 +153,7 @@ public class ThreatTests
         for (float end = Time.time + 60f; !done() && Time.time < end; )
         {
             Do("wait 0.05");
-            string picture = Seen(colour + " conveyor Scanner");
+            string picture = Hub.State(colour + " conveyor Scanner");
             if (pictures.Count == 0 || pictures[pictures.Count - 1].picture != picture)
                 pictures.Add((Time.time, picture));
             each?.Invoke();
@@ -175,7 +173,7 @@ public class ThreatTests
         Assert.False(TryGrab(active.Keys.First(p => p.IsVirus && p.transform.position.y > 1f)));
         PointAt(c + " AntivirusButton");
         Do("click trigger");
-        Assert.Equal("shown", Seen(c + " conveyor Antivirus"));
+        Assert.Equal("shown", Hub.State(c + " conveyor Antivirus"));
 
         // Each virus leaving the scanner is quarantined: blocked effect and sound, virus picture for 0.75 s (or until
         // the next package comes in), counted as delivered; the last one brings the "quarantined" line.
@@ -184,14 +182,14 @@ public class ThreatTests
         Vector3 fxPoint = Object.FindObjectsOfType<ConveyorParent>().Single(x => Scenes.ColorName(x.ConveyorColor) == c).AntivirusFXSpawnPoint.position;
         var pictures = Scanner(c, () => heard.Any(e => e.StartsWith("sound: VO_VirusQuarantined [" + c + " ")),
             () => blockedEffect |= Object.FindObjectsOfType<PFXHandler>().Any(f => f.name.StartsWith("PFX_Blocked") && f.transform.position == fxPoint));
-        pictures.AddRange(Scanner(c, () => Seen(c + " conveyor Scanner") == "[Scanner_Idle]"));
+        pictures.AddRange(Scanner(c, () => Hub.State(c + " conveyor Scanner") == "[Scanner_Idle]"));
         // (A virus that came in while another was still being scanned is not judged, and falls into the hub.)
         int blocked = heard.Skip(heardBefore).Count(e => e.StartsWith("sound: AntivirusBlock"));
         Assert.Equal(virus.RequestSize, blocked + active.Keys.Count(p => p.IsVirus && p.transform.position.y < 0f));
         Assert.InRange(blocked, virus.RequestSize - 1, virus.RequestSize);
         Assert.True(blockedEffect);
         Assert.Equal(0, level.CurrentLevelRemainingPackages[virus.RequestIndex]);
-        Assert.Equal("\"0\"", Seen("Count_" + Scenes.ColorName(virus.PackageColor)));
+        Assert.Equal("\"0\"", Hub.State("Count_" + Scenes.ColorName(virus.PackageColor)));
         Assert.Equal(blocked, pictures.Count(p => p.picture == "[Scanner_Virus]"));
         Assert.InRange(pictures[pictures.Count - 1].time - pictures[pictures.Count - 2].time, 0.65f, 0.85f);
 
@@ -199,49 +197,49 @@ public class ThreatTests
         string other = Object.FindObjectsOfType<ConveyorParent>().Select(x => Scenes.ColorName(x.ConveyorColor)).First(k => k != c);
         PointAt(other + " AntivirusButton");
         Do("click trigger");
-        Assert.Equal("shown", Seen(other + " conveyor Antivirus"));
-        Assert.Null(Seen(c + " conveyor Antivirus"));
-        Scanner(other, () => Seen(other + " conveyor Scanner") == "[Scanner_Clean]");
+        Assert.Equal("shown", Hub.State(other + " conveyor Antivirus"));
+        Assert.Null(Hub.State(c + " conveyor Antivirus"));
+        Scanner(other, () => Hub.State(other + " conveyor Scanner") == "[Scanner_Clean]");
     }
 
     [Fact]
     public void J39_ProtectionsPanel_ButtonsByDifficultyTooltipsPreviewsAndNoCollider()
     {
         StartLevel(3, 1);
-        Assert.Null(Seen("red conveyor ProtectionsPanel"));
+        Assert.Null(Hub.State("red conveyor ProtectionsPanel"));
         StartLevel(4, 1);
         Do("click trigger", "wait 1");
-        Assert.Equal("shown", Seen("red conveyor FirewallButton"));
-        Assert.Null(Seen("red conveyor AntivirusButton"));
+        Assert.Equal("shown", Hub.State("red conveyor FirewallButton"));
+        Assert.Null(Hub.State("red conveyor AntivirusButton"));
 
         // While the level's text window is open the panel's collider, with the buttons on it, is off.
         StartLevel(5, 1);
-        Assert.NotNull(Seen("Level4Text1"));
-        Assert.Equal("shown", Seen("red conveyor ProtectionsPanel"));
-        Assert.Null(Seen("red conveyor PanelCollider"));
+        Assert.NotNull(Hub.State("Level4Text1"));
+        Assert.Equal("shown", Hub.State("red conveyor ProtectionsPanel"));
+        Assert.Null(Hub.State("red conveyor PanelCollider"));
         Assert.NotNull(Program.Run(new[] { "point", "red", "FirewallButton" }));
         Do("click trigger", "wait 1");
-        Assert.Null(Seen("Level4Text1"));
-        Assert.Equal("shown", Seen("red conveyor PanelCollider"));
+        Assert.Null(Hub.State("Level4Text1"));
+        Assert.Equal("shown", Hub.State("red conveyor PanelCollider"));
 
         // Hovering a button shows its tooltip and where the protection would stand; clicking deploys it.
         PointAt("red FirewallButton");
-        Assert.Equal("\"Firewall: burns DOS attack packages\"", Seen("red conveyor FirewallTooltip"));
-        Assert.Equal("shown", Seen("red conveyor FirewallPreview"));
-        Assert.Null(Seen("red conveyor AntivirusTooltip"));
+        Assert.Equal("\"Firewall: burns DOS attack packages\"", Hub.State("red conveyor FirewallTooltip"));
+        Assert.Equal("shown", Hub.State("red conveyor FirewallPreview"));
+        Assert.Null(Hub.State("red conveyor AntivirusTooltip"));
         Program.PointAt(new Vector3(0f, -10f, 1f));
         Do("wait 0.1");
-        Assert.Null(Seen("red conveyor FirewallTooltip"));
-        Assert.Null(Seen("red conveyor FirewallPreview"));
+        Assert.Null(Hub.State("red conveyor FirewallTooltip"));
+        Assert.Null(Hub.State("red conveyor FirewallPreview"));
         PointAt("red AntivirusButton");
-        Assert.Equal("\"Antivirus: quarantines viruses\"", Seen("red conveyor AntivirusTooltip"));
-        Assert.Equal("shown", Seen("red conveyor AntivirusPreview"));
+        Assert.Equal("\"Antivirus: quarantines viruses\"", Hub.State("red conveyor AntivirusTooltip"));
+        Assert.Equal("shown", Hub.State("red conveyor AntivirusPreview"));
         Do("click trigger");
-        Assert.Equal("shown", Seen("red conveyor Antivirus"));
-        Assert.Null(Seen("red conveyor AntivirusPreview"));
+        Assert.Equal("shown", Hub.State("red conveyor Antivirus"));
+        Assert.Null(Hub.State("red conveyor AntivirusPreview"));
         PointAt("red FirewallButton");
         Do("click trigger");
-        Assert.Equal("shown", Seen("red conveyor Firewall"));
-        Assert.Equal("shown", Seen("red conveyor Antivirus"));
+        Assert.Equal("shown", Hub.State("red conveyor Firewall"));
+        Assert.Equal("shown", Hub.State("red conveyor Antivirus"));
     }
 }

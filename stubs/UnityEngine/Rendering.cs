@@ -100,11 +100,7 @@ namespace UnityEngine
             get
             {
                 if (mats.Length > 0 && mats[0] != null && mats[0].owner != this)
-                {
-                    Material[] copy = (Material[])mats.Clone();
-                    copy[0] = new Material(mats[0]) { name = mats[0].name + " (Instance)", owner = this };
-                    mats = copy;
-                }
+                    mats[0] = new Material(mats[0]) { name = mats[0].name + " (Instance)", owner = this };
                 return sharedMaterial;
             }
             set { sharedMaterial = value; }
@@ -126,11 +122,7 @@ namespace UnityEngine
             set { Array.Resize(ref positions, value); }
         }
 
-        public void SetPosition(int index, Vector3 position)
-        {
-            positions = (Vector3[])positions.Clone();
-            positions[index] = position;
-        }
+        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 
         public Vector3 GetPosition(int index) { return positions[index]; }
     }
