@@ -142,7 +142,7 @@ public static class Program
     }
 
     /// <summary>The shown object called NAME (or "COLOUR NAME" for a conveyor's or package's part), preferring one
-    /// that can be pointed at, then the nearest.</summary>
+    /// that is shown at a size above zero and can be pointed at, then the nearest.</summary>
     public static GameObject Find(string spec)
     {
         string[] words = spec.ToLower().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -153,7 +153,7 @@ public static class Program
         Vector3 eye = Camera.main.transform.position;
         return Object.FindObjectsOfType<GameObject>()
             .Where(g => Bare(g.name).ToLower() == name && (color == null || Label(g).StartsWith(color + " ")))
-            .OrderBy(g => g.GetComponent<BoxCollider>() is BoxCollider b && b.enabled
+            .OrderBy(g => g.transform.lossyScale.sqrMagnitude > 0f && g.GetComponent<BoxCollider>() is BoxCollider b && b.enabled
                 && !(g.GetComponent<Core.RapidPrototype.RPC_Interactable>() is Behaviour i && !i.enabled) ? 0 : 1)
             .ThenBy(g => (g.transform.position - eye).sqrMagnitude)
             .FirstOrDefault();

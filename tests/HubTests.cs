@@ -168,6 +168,9 @@ public class HubTests
     [Fact]
     public void J8_Reticle_ShowsWithoutRemote_GazeHighlights_TapOpens_RemoteHidesIt()
     {
+        Rig.Load(null, false);
+        Assert.Equal("shown", Hub.State("Reticle"));
+        Assert.Empty(Rig.Errors); // the Boot frame, before the player registers, gazes through Boot's camera
         Hub.ToMenu();
         Assert.Null(Hub.State("Reticle"));
         Hub.Do("controller off");

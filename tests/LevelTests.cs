@@ -199,6 +199,11 @@ public class LevelTests
         Assert.Equal("[Bar_" + Colour(first) + "]", Hub.State("Slot1"));
         Assert.Equal("shown", Hub.State("WifiSymbol"));
         Assert.Null(Hub.State("WiredSymbol"));
+        // Pointed at by colour, a package the player sees is aimed at, not the one shrunk into the gun.
+        for (int i = 0; i < 300 && Next(p => p.PackageColor == first.PackageColor) == null; i++)
+            Do("wait 0.1");
+        Do("point " + Colour(first) + " Package");
+        Assert.Equal(Colour(first) + " package", Hub.State("pointing at"));
 
         Package last = null;
         for (int i = 2; i <= 5; i++)

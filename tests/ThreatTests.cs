@@ -139,7 +139,7 @@ public class ThreatTests
         Assert.Equal(requested - level.CurrentLevelRemainingPackages.Sum(), 60 - level.CurrentHealth);
 
         // Deployed on another conveyor, it leaves the first.
-        string other = Scenes.Colors.Keys.First(k => k != c && Hub.State(k + " conveyor PanelCollider") != null);
+        string other = Scenes.Colors.Keys.First(k => k != c && Hub.State(k + " conveyor FirewallButton") != null);
         PointAt(other + " FirewallButton");
         Do("click trigger");
         Assert.Equal("shown", Hub.State(other + " conveyor Firewall"));
@@ -203,7 +203,7 @@ public class ThreatTests
     }
 
     [Fact]
-    public void J39_ProtectionsPanel_ButtonsByDifficultyTooltipsPreviewsAndNoCollider()
+    public void J39_ProtectionsPanel_ButtonsByDifficultyTooltipsPreviewsAndColliderOverWindows()
     {
         StartLevel(3, 1);
         Assert.Null(Hub.State("red conveyor ProtectionsPanel"));
@@ -212,15 +212,18 @@ public class ThreatTests
         Assert.Equal("shown", Hub.State("red conveyor FirewallButton"));
         Assert.Null(Hub.State("red conveyor AntivirusButton"));
 
-        // While the level's text window is open the panel's collider, with the buttons on it, is off.
+        // While the level's text window is open the panel's collider is up in front of the buttons: pointing at a
+        // button hits it, and the click that closes the window deploys nothing. Then it is hidden.
         StartLevel(5, 1);
         Assert.NotNull(Hub.State("Level4Text1"));
         Assert.Equal("shown", Hub.State("red conveyor ProtectionsPanel"));
-        Assert.Null(Hub.State("red conveyor PanelCollider"));
-        Assert.NotNull(Program.Run(new[] { "point", "red", "FirewallButton" }));
+        Assert.Equal("shown", Hub.State("red conveyor PanelCollider"));
+        Do("point red FirewallButton");
+        Assert.Equal("red conveyor PanelCollider", Hub.State("pointing at"));
         Do("click trigger", "wait 1");
         Assert.Null(Hub.State("Level4Text1"));
-        Assert.Equal("shown", Hub.State("red conveyor PanelCollider"));
+        Assert.Null(Hub.State("red conveyor Firewall"));
+        Assert.Null(Hub.State("red conveyor PanelCollider"));
 
         // Hovering a button shows its tooltip and where the protection would stand; clicking deploys it.
         PointAt("red FirewallButton");

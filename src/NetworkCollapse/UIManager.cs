@@ -47,10 +47,10 @@ namespace NetworkCollapse {
 
         private bool uiSequenceFinished; // True if no uiCoroutine currently running
         /// <summary>
-        /// Every assignment raises UIWindowActive with the opposite value (true while a sequence
-        /// runs), even when the value is unchanged.
+        /// Every assignment raises UIWindowActive with the new value, even when the value is
+        /// unchanged.
         /// </summary>
-        public bool UISequenceFinished { get { return uiSequenceFinished; } set { uiSequenceFinished = value; UIWindowActive(!uiSequenceFinished); } }
+        public bool UISequenceFinished { get { return uiSequenceFinished; } set { uiSequenceFinished = value; UIWindowActive(uiSequenceFinished); } }
 
         private UIScaler uiScaler;
 
@@ -94,7 +94,7 @@ namespace NetworkCollapse {
         /// </summary>
         public delegate void UIEvent(bool isActive);
         /// <summary>
-        /// Invoked when UI sequence has started (true) or ended (false)
+        /// Invoked when UI sequence has started (false) or ended (true)
         /// </summary>
         public static event UIEvent UIWindowActive = delegate (bool b) { };
 
@@ -115,7 +115,7 @@ namespace NetworkCollapse {
             level04TextShown = false;
             level05TextShown = false;
 
-            // Raises UIWindowActive(false) at once, telling listeners that no sequence is running.
+            // Raises UIWindowActive(true) at once, telling listeners that no sequence is running.
             UISequenceFinished = true;
 
             // Unsubscribed in OnDisable, so a disabled manager stops receiving input.
@@ -254,7 +254,7 @@ namespace NetworkCollapse {
         }
 
         /// <summary>
-        /// Flags the sequence as running before starting it, so UIWindowActive(true) fires first,
+        /// Flags the sequence as running before starting it, so UIWindowActive(false) fires first,
         /// and WindowSequence sets the flag back to true at the end. The LevelFailed voice-over
         /// plays nothing.
         /// </summary>
@@ -276,7 +276,7 @@ namespace NetworkCollapse {
         /// Picks one intro sequence by difficulty, testing in order 1, 2, the wifi difficulty, the
         /// DOS or virus difficulty, then the extra-packages difficulty; the first match wins. When
         /// nothing matches, or that intro was already shown, UISequenceFinished goes straight back
-        /// to true, so listeners get true and then false in one call.
+        /// to true, so listeners get false and then true in one call.
         /// </summary>
         public void ShowNewLevelUI(int currDifficulty) {
             UISequenceFinished = false;

@@ -31,7 +31,6 @@ public static class OVRHaptics
 public class OVRHapticsClip
 {
     public byte[] Samples { get; private set; }
-    public int Count { get; private set; }
 
     public OVRHapticsClip(int capacity)
     {
@@ -43,6 +42,5 @@ public class OVRHapticsClip
     {
         Samples = new byte[samplesCount];
         Array.Copy(samples, Samples, samplesCount);
-        Count = samplesCount;
     }
 }

@@ -36,8 +36,6 @@ namespace UnityEngine
                     Engine.Refresh(mb);
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledRaw && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour

@@ -17,7 +17,6 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool down) { Set(key, down); }
 
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-        public static bool GetButton(string buttonName) { return State(buttonName).down; }
         public static bool GetButtonDown(string buttonName) { return Changed(buttonName, true); }
         public static bool GetButtonUp(string buttonName) { return Changed(buttonName, false); }
         public static bool GetKey(KeyCode key) { return State(key).down; }

@@ -377,7 +377,6 @@ namespace UnityEngine
         public static float Cos(float f) { return MathF.Cos(f); }
         public static float Atan2(float y, float x) { return MathF.Atan2(y, x); }
         public static float Floor(float f) { return MathF.Floor(f); }
-        public static int FloorToInt(float f) { return (int)MathF.Floor(f); }
         public static int RoundToInt(float f) { return (int)MathF.Round(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
@@ -423,10 +422,7 @@ namespace UnityEngine
         public static Color green { get { return new Color(0f, 1f, 0f); } }
         public static Color blue { get { return new Color(0f, 0f, 1f); } }
         public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f); } }
-        public static Color cyan { get { return new Color(0f, 1f, 1f); } }
-        public static Color magenta { get { return new Color(1f, 0f, 1f); } }
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f); } }
-        public static Color gray { get { return grey; } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public static Color Lerp(Color x, Color y, float t)

@@ -13,7 +13,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Send(message, LogType.Log); }
-        public static void LogWarning(object message) { Send(message, LogType.Warning); }
         public static void LogError(object message) { Send(message, LogType.Error); }
 
         private static void Send(object message, LogType type)

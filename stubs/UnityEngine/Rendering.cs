@@ -163,14 +163,12 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        // Observable: the state last asked for and how many times Play was called.
+        // Observable: the state last asked for.
         public string CurrentState { get; private set; }
-        public int PlayCount { get; private set; }
 
         public void Play(string stateName)
         {
             CurrentState = stateName;
-            PlayCount++;
         }
     }
 
