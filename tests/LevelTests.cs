@@ -81,13 +81,20 @@ public class LevelTests
             .OrderBy(p => (p.transform.position - eye).sqrMagnitude).FirstOrDefault();
     }
 
-    /// <summary>Waits for a package `which` accepts, aims the remote at it and pulls the trigger.</summary>
-    static Package Grab(Func<Package, bool> which = null)
+    /// <summary>Waits for the next package `which` accepts.</summary>
+    static Package WaitForNext(Func<Package, bool> which = null)
     {
         Package p = null;
         for (int i = 0; i < 300 && (p = Next(which)) == null; i++)
             Do("wait 0.1");
         Assert.NotNull(p);
+        return p;
+    }
+
+    /// <summary>Waits for a package `which` accepts, aims the remote at it and pulls the trigger.</summary>
+    static Package Grab(Func<Package, bool> which = null)
+    {
+        Package p = WaitForNext(which);
         Program.PointAt(p.transform.position);
         Do("wait 0.05", "click trigger", "wait 0.7"); // it shrinks into the gun in 0.55 s
         return p;
@@ -200,8 +207,7 @@ public class LevelTests
         Assert.Equal("shown", Hub.State("WifiSymbol"));
         Assert.Null(Hub.State("WiredSymbol"));
         // Pointed at by colour, a package the player sees is aimed at, not the one shrunk into the gun.
-        for (int i = 0; i < 300 && Next(p => p.PackageColor == first.PackageColor) == null; i++)
-            Do("wait 0.1");
+        WaitForNext(p => p.PackageColor == first.PackageColor);
         Do("point " + Colour(first) + " Package");
         Assert.Equal(Colour(first) + " package", Hub.State("pointing at"));
 
