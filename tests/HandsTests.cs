@@ -33,8 +33,9 @@ public class HandsTests
     public void J7_OverlapAndDistanceGrabs_GrabbableInReachThenGrabbedWithTrigger()
     {
         var log = new List<string>();
-        RPC_Interactable overlap = null, distance = null;
+        RPC_Interactable overlap = null, distance = null, button = null;
         VRController hand = null;
+        Transform tip = null;
         Rig.Load(() =>
         {
             // The remote sits 0.5 m below and 0.3 m before the hands (at 1.6 m): overlap cube on it, distance cube 1 m right.
@@ -42,7 +43,14 @@ public class HandsTests
             distance = Cube("Distance", GrabType.Distance, new Vector3(1.2f, 1.1f, 0.3f), log);
             hand = HandManager.Instance.RightHand;
             hand.ControllerMeshTransform.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.1f);
+            tip = new GameObject("Tip").transform;
+            tip.SetParent(hand.transform, false);
+            tip.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.1f);
+            button = Cube("Button", GrabType.PointAt, new Vector3(3f, 1.1f, 2f), new List<string>());
+            button.gameObject.layer = distance.gameObject.layer = Scenes.InteractLayer;
         });
+        Engine.Run(0.1f);
+        tip.localPosition = new Vector3(0f, 0f, 1f); // another collider of the hand leaves; the mesh stays
         Engine.Run(0.1f);
         Assert.Equal(new[] { overlap }, hand.GrabbableInteractables);
         Assert.True(hand.ControllerMeshTransform.GetComponent<Outline>().enabled);
@@ -65,6 +73,15 @@ public class HandsTests
         Assert.False(hand.ControllerMeshTransform.GetComponent<Outline>().enabled);
         Rig.Button(OVRInput.Button.PrimaryIndexTrigger, true);
         Assert.Empty(log);
+
+        // The pointer moves from a point-at cube onto one of another grab type: the hand lets the first go.
+        OVRInput.SetLocalControllerPose(Remote, new Vector3(3f, -0.5f, 0.3f), Quaternion.identity);
+        Engine.Run(0.1f);
+        Assert.Equal(new[] { button }, hand.GrabbableInteractables);
+        OVRInput.SetLocalControllerPose(Remote, new Vector3(3f, -0.5f, 0.3f), Quaternion.Euler(0f, -90f, 0f));
+        Engine.Run(0.1f);
+        Assert.Same(distance.transform, HandManager.Instance.RightPointedAtTransform);
+        Assert.Empty(hand.GrabbableInteractables);
         Assert.Empty(Rig.Errors);
     }
 

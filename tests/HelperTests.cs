@@ -23,6 +23,8 @@ public class HelperTests
         Engine.Reset();
         Assert.True(GARTEZA_Util.NearlyEqual(new Vector3(1f, 2f, 3f), new Vector3(1f, 2.04f, 3f), 0.05f));
         Assert.False(GARTEZA_Util.NearlyEqual(new Vector3(1f, 2f, 3f), new Vector3(1f, 1.9f, 3f), 0.05f));
+        Assert.True(GARTEZA_Util.NearlyEqual(2.04f, 2f, 0.05f));
+        Assert.False(GARTEZA_Util.NearlyEqual(1f, 2f, 0.05f)); // far below counts too
 
         Assert.Equal(1f, GARTEZA_Util.RemapRange(5f, 0f, 10f, 0f, 2f), 4);
         Assert.Equal(0.75f, GARTEZA_Util.RemapRangeClamped(2.5f, 0f, 10f, 1f, 0f), 4); // reversed output range

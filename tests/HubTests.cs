@@ -187,6 +187,9 @@ public class HubTests
         Assert.Equal("yes", Hub.State("highlighted: Options"));
         Assert.Null(Hub.State("highlighted: Stats"));
         Assert.Equal(new[] { "Highlight" }, Hub.Sounds());
+        Hub.Do("controller on");
+        Hub.Do("controller off");
+        Assert.Equal("yes", Hub.State("highlighted: Options")); // gazed again once the reticle is back
         Hub.Do("click tap");
         Assert.NotNull(Hub.State("OptionsMenu"));
         Assert.Null(Hub.State("MainMenu"));

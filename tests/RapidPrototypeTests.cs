@@ -306,15 +306,15 @@ public class RapidPrototypeTests
         Near(new Vector3(0.5f, 1.4f, 2f), sign.Position);
         Near(new Vector3(-0.5f, 0f, -2f).normalized, sign.transform.forward);
 
-        head.localRotation = Quaternion.Euler(0f, 90f, 0f);
+        head.localRotation = Quaternion.Euler(0f, 90f, 0f); // the offset turns with the camera
         Engine.Run(2f);
-        Near(new Vector3(2.5f, 1.4f, 0f), sign.Position);
-        Near(new Vector3(-2.5f, 0f, 0f).normalized, sign.transform.forward);
+        Near(new Vector3(2f, 1.4f, -0.5f), sign.Position);
+        Near(new Vector3(-2f, 0f, 0.5f).normalized, sign.transform.forward);
 
         updates.enabled = false;
         head.localRotation = Quaternion.identity;
         Engine.Run(1f);
-        Near(new Vector3(2.5f, 1.4f, 0f), sign.Position);
+        Near(new Vector3(2f, 1.4f, -0.5f), sign.Position);
     }
 
     [Fact]

@@ -22,7 +22,7 @@ namespace Core
         /// <summary>
         /// Get access to the SceneToLoadOnPlay property. Useful for reloading the scene in the future.
         /// </summary>
-        [SerializeField]
+        [field: SerializeField]
         public string SceneToLoadOnPlay { get; private set; }
 
         /// <summary>

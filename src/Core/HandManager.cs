@@ -464,6 +464,11 @@ namespace Core
 							        previousLeftInteractTarget = leftInteractTarget;
 						        }
 					        }
+					        else if (previousLeftInteractTarget != null && previousLeftInteractTarget.GrabType == GrabType.PointAt)
+					        {
+						        LeftHand.RemoveInteractable(previousLeftInteractTarget);
+						        previousLeftInteractTarget = null;
+					        }
 				        }
 				        else if (previousLeftInteractTarget != null)
 				        {
@@ -515,6 +520,11 @@ namespace Core
 
 							        previousRightInteractTarget = rightInteractTarget;
 						        }
+					        }
+					        else if (previousRightInteractTarget != null && previousRightInteractTarget.GrabType == GrabType.PointAt)
+					        {
+						        RightHand.RemoveInteractable(previousRightInteractTarget);
+						        previousRightInteractTarget = null;
 					        }
 				        }
 				        else if (previousRightInteractTarget != null)

@@ -286,9 +286,9 @@ namespace Core
         /// <param name="isPressed">True if pressed down in current frame, false if not.</param>
         private void InputManager_APress(bool isPressed)
         {
-            // Acts on press only, not release, and ignores presses while a teleport is already
-            // running.
-            if (isPressed && teleportManager != null && teleportManager.IsTeleporting == false && reticleHitTeleportHotspot != null)
+            // Acts on press only, not release, and ignores presses while the reticle is hidden or a
+            // teleport is already running.
+            if (isPressed && !interactionsDisabled && teleportManager != null && teleportManager.IsTeleporting == false && reticleHitTeleportHotspot != null)
             {
                 teleportManager.ReticleHotspotTeleport(reticleHitTeleportHotspot);
             }
@@ -385,12 +385,13 @@ namespace Core
         }
 
         /// <summary>
-        /// Only clears the flag and shows the canvas; the next Update resumes tracking from a fresh
-        /// hit.
+        /// Clears the flag and the last gazed interactable and shows the canvas; the next Update
+        /// resumes tracking from a fresh hit.
         /// </summary>
         public void EnableReticle()
         {
             interactionsDisabled = false;
+            reticleHitInteractable = null;
             ReticleCanvas.gameObject.SetActive(true);
         }
 

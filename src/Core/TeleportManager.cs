@@ -495,7 +495,7 @@ namespace Core
 
                     if (DynamicScaling)
                     {
-                        invalidMarkerDistFromPlayer = Vector3.Distance(hitInfo.point, player.CameraTransform.position);
+                        invalidMarkerDistFromPlayer = Vector3.Distance(pointedAtPosition, player.CameraTransform.position);
                         invalidMarkerCurrentScale = GARTEZA_Util.RemapRangeClamped(invalidMarkerDistFromPlayer, invalidMarkerMinScaleDistance, invalidMarkerMaxScaleDistance, invalidMarkerMinScale, invalidMarkerMaxScale);
                         invalidMarkerScale.x = invalidMarkerCurrentScale;
                         invalidMarkerScale.y = invalidMarkerCurrentScale;
@@ -601,7 +601,10 @@ namespace Core
                 Mathf.Clamp01(meshFadeAmount);
                 foreach (TeleportAreaBase teleportArea in teleportAreas)
                 {
-                    teleportArea.SetAlpha(meshFadeAmount);
+                    if (teleportArea != null)
+                    {
+                        teleportArea.SetAlpha(meshFadeAmount);
+                    }
                 }
             }
             else

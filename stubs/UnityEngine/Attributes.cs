@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]

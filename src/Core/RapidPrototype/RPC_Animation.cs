@@ -146,7 +146,7 @@ namespace Core.RapidPrototype
             while (t < 1f)
             {
                 t += Time.deltaTime / AnimDuration;
-                Mathf.Clamp01(t);
+                t = Mathf.Clamp01(t);
                 this.transform.position = Vector3.Lerp(forwardStartPosition, targetEndPosition, UseAnimCurve ? AnimCurve.Evaluate(t) : t);
                 yield return null;
             }
@@ -161,8 +161,8 @@ namespace Core.RapidPrototype
             while (t > 0f)
             {
                 t -= Time.deltaTime / AnimDuration;
-                Mathf.Clamp01(t);
-                this.transform.position = Vector3.Lerp(forwardStartPosition, reverseStartPosition, UseAnimCurve ? AnimCurve.Evaluate(t) : t);
+                t = Mathf.Clamp01(t);
+                this.transform.position = Vector3.Lerp(forwardStartPosition, targetEndPosition, UseAnimCurve ? AnimCurve.Evaluate(t) : t);
                 yield return null;
             }
 

@@ -78,6 +78,7 @@ namespace Core.RapidPrototype
             if (this.teleportManager == null) { this.teleportManager = TeleportManager.Instance; }
             if (this.handHaptics == null) { this.handHaptics = HandHaptics.Instance; }
             if (this.rpcManager == null) { this.rpcManager = RPCManager.Instance; }
+            if (this.reticle == null) { this.reticle = Reticle.Instance; }
 
             if (this.platformManager != null)
             {

@@ -186,7 +186,8 @@ namespace Core.RapidPrototype
             switch (inputManager.DefaultGrabButton)
             {
                 case Buttons.A:
-                    InputManager.APress += InputManager_APress;
+                    if (IsTethered)
+                        InputManager.APress += InputManager_APress;
                     break;
 
                 case Buttons.B:

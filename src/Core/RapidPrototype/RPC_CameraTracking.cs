@@ -134,11 +134,11 @@ namespace Core.RapidPrototype
                 {
                     if (faceCameraInterpolate)
                     {
-                        faceCameraFwd = Vector3.SmoothDamp(transform.forward, Vector3.Normalize(Camera.main.transform.position - transform.position), ref faceCameraVel, faceCameraInterpolationTime);
+                        faceCameraFwd = Vector3.SmoothDamp(transform.forward, Vector3.Normalize(cameraTransform.position - transform.position), ref faceCameraVel, faceCameraInterpolationTime);
                     }
                     else
                     {
-                        faceCameraFwd = Vector3.Normalize(Camera.main.transform.position - transform.position);
+                        faceCameraFwd = Vector3.Normalize(cameraTransform.position - transform.position);
                     }
 
                     faceCameraFwd = new Vector3(faceCameraFwd.x, (constrainYWeight * faceCameraFwd.y), faceCameraFwd.z);
@@ -150,12 +150,12 @@ namespace Core.RapidPrototype
                 {
                     if (inViewInterpolate)
                     {
-                        inViewFwd = cameraTransform.position + adjustedOffset + (cameraTransform.forward * distanceFromCamera);
+                        inViewFwd = cameraTransform.position + (cameraTransform.rotation * adjustedOffset) + (cameraTransform.forward * distanceFromCamera);
                         transform.position = Vector3.SmoothDamp(transform.position, inViewFwd, ref inViewVel, inViewInterpolationTime);
                     }
                     else
                     {
-                        transform.position = cameraTransform.position + adjustedOffset + (cameraTransform.forward * distanceFromCamera);
+                        transform.position = cameraTransform.position + (cameraTransform.rotation * adjustedOffset) + (cameraTransform.forward * distanceFromCamera);
                     }
                 }
             }

@@ -143,7 +143,7 @@ namespace Core.RapidPrototype
                 overlapEndHand = null;
                 overlapEndHand = col.GetComponentInParent<VRController>();
 
-                if (overlapEndHand != null && overlappingHands.Contains(overlapEndHand))
+                if (overlapEndHand != null && overlapEndHand.ControllerMeshTransform == col.transform && overlappingHands.Contains(overlapEndHand))
                 {
                     overlappingHands.Remove(overlapEndHand);
 

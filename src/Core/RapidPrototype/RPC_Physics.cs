@@ -210,7 +210,7 @@ namespace Core.RapidPrototype
 
             angle = 57.29578f * angularVelocity.magnitude;
             axis = angularVelocity.normalized;
-            transform.rotation *= Quaternion.AngleAxis(angle * timeDelta, axis);
+            transform.rotation = Quaternion.AngleAxis(angle * timeDelta, axis) * transform.rotation;
         }
     }
 }

@@ -298,6 +298,7 @@ namespace Core.RapidPrototype
                         if (transform == handManager.LeftHeld) //Switching hands in regards to teh HandManager
                         {
                             handManager.UpdateLeftHandHoldInfo(null, false);
+                            handManager.UpdateLeftMultiHold(transform, true);
 
                             //Remove from other hand if no longer holding
                             if (GrabType == GrabType.None)
@@ -391,6 +392,7 @@ namespace Core.RapidPrototype
                     if (transform == handManager.LeftHeld) //Switching hands in regards to teh HandManager
                     {
                         handManager.UpdateLeftHandHoldInfo(null, false);
+                        handManager.UpdateLeftMultiHold(transform, true);
 
                         //Remove from other hand if no longer holding
                         if (GrabType == GrabType.None)

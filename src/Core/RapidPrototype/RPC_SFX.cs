@@ -139,7 +139,7 @@ namespace Core.RapidPrototype
                         }
                         break;
                     case SFXInteractionType.Highlight:
-                        if (PlayHighlightSFX)
+                        if (PlayHighlightSFX && canPlay)
                         {
                             audioSource.PlayOneShot(HighlightSFX, HighlightVolume);
                         }

@@ -16,11 +16,11 @@ namespace Core.Util
     public static class GARTEZA_Util
     {
         //
-        // Float comparison tolerance: a - b <= tolerance (as opposed to Mathf.Approximately, which self-tunes)
+        // Float comparison tolerance: |a - b| <= tolerance (as opposed to Mathf.Approximately, which self-tunes)
         //
         public static bool NearlyEqual(float a, float b, float tolerance)
         {
-            float distance = a - b;
+            float distance = Mathf.Abs(a - b);
             return distance <= tolerance;
         }
 
