@@ -419,9 +419,23 @@ public class LevelTests
         Assert.Empty(Object.FindObjectsOfType<ConveyorParent>());
         Assert.Equal(1, level.CurrentDifficultyLevel);
 
+        Scenes.Set(level, "startingHealth", 1);
         Do("point Play", "click trigger", "wait 3");
         Assert.Equal("\"Level 1\"", Hub.State("LevelText"));
         Assert.Equal(2, Object.FindObjectsOfType<ConveyorParent>().Length);
+
+        // Quit while the fail window is open: the next level still fails when its health runs out.
+        for (int i = 0; i < 600 && Hub.State("LevelFailText1") == null; i++)
+            Do("wait 0.1");
+        Assert.NotNull(Hub.State("LevelFailText1"));
+        quit.GetComponent<RPC_InteractionBridgeAdvanced>().BeginInteractionEvent.Invoke();
+        Do("wait 2");
+        Program.PointAt(new Vector3(0f, -10f, 1f));
+        ClickUntil(() => Hub.State("LevelFailText1") == null);
+        Do("point Play", "click trigger");
+        for (int i = 0; i < 600 && Hub.State("LevelFailText1") == null; i++)
+            Do("wait 0.1");
+        Assert.NotNull(Hub.State("LevelFailText1"));
     }
 
     [Fact]

@@ -18,9 +18,10 @@ public class ThreatTests
     /// <summary>Packages as they came into play: DOS or not, colour, whether they could be picked up, where.</summary>
     static readonly List<(Package p, bool dos, Color colour, bool pickable, Vector3 at)> arrived = new List<(Package, bool, Color, bool, Vector3)>();
 
-    /// <summary>Starts the program with the Game scene's LevelManager at that difficulty and health and the intro
-    /// skipped, points at Play and pulls the trigger; returns once the level's text window is open.</summary>
-    static LevelManager StartLevel(int difficulty, int seed, int health = 20)
+    /// <summary>Starts the program with the Game scene's LevelManager at that difficulty and health (and every
+    /// request that many packages, if given) and the intro skipped, points at Play and pulls the trigger; returns
+    /// once the level's text window is open.</summary>
+    static LevelManager StartLevel(int difficulty, int seed, int health = 20, int requestSize = 0)
     {
         Scenes.Start();
         UnityEngine.Random.InitState(seed);
@@ -30,6 +31,9 @@ public class ThreatTests
             LevelManager level = Object.FindObjectOfType<LevelManager>();
             Scenes.Set(level, "baseDifficultyLevel", difficulty);
             Scenes.Set(level, "startingHealth", health);
+            if (requestSize > 0)
+                foreach (string range in new[] { "smallRequestSizeRange", "mediumRequestSizeRange", "largeRequestSizeRange" })
+                    Scenes.Set(level, range, new Vector2(requestSize, requestSize));
             Scenes.Set(Object.FindObjectOfType<IntroManager>(), "skipIntro", true);
         });
         heard.Clear();
@@ -112,6 +116,17 @@ public class ThreatTests
         for (int i = 0; i < 40 && !resumed(); i++)
             Do("wait 0.25");
         Assert.True(resumed());
+
+        // An attack that comes while the level-completed window is still open: its packages that fall cost nothing,
+        // and the level completes once.
+        level = StartLevel(4, 3, 60, 3);
+        Do("click trigger");
+        WaitFor("sound: LevelSuccess", 120f);
+        int health = level.CurrentHealth, heardBefore = heard.Count;
+        Do("wait 40");
+        Assert.Contains(heard.Skip(heardBefore), e => e.Contains("VO_DOSNeutralized"));
+        Assert.Equal(health, level.CurrentHealth);
+        Assert.DoesNotContain(heard.Skip(heardBefore), e => e.Contains("LevelSuccess"));
     }
 
     [Fact]

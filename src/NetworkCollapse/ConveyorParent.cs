@@ -64,7 +64,7 @@ namespace NetworkCollapse
                 renderer.enabled = false;
             }
             
-            ConveyorLoopAudioSource.PlayScheduled(Random.Range(0f, 2f));
+            ConveyorLoopAudioSource.PlayScheduled(AudioSettings.dspTime + Random.Range(0f, 2f));
             LevelManager.LastVirusDestroyed += PlayVirusEndedAlert;
         }
         

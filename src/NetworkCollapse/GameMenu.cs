@@ -94,6 +94,7 @@ namespace NetworkCollapse
                 }
 
                 pauseMenu.OpenPauseMenu();
+                return;
             }
 
             pauseMenu.OpenPauseMenu();

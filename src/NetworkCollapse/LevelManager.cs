@@ -81,6 +81,7 @@ namespace NetworkCollapse {
         private bool levelIsInProgress;
         private bool packageRequestsPrepared;
         private bool failSequenceInProgress;
+        private bool completeSequenceInProgress;
         #endregion
 
         #region Public Attributes
@@ -168,6 +169,7 @@ namespace NetworkCollapse {
             totalLevelPackages = 0;
             levelIsInProgress = false;
             failSequenceInProgress = false;
+            completeSequenceInProgress = false;
             CurrentDifficultyLevel = baseDifficultyLevel;
             CurrentDifficultyMultiplier = 1 + ((CurrentDifficultyLevel - 1) * difficultyIncrement);
             CurrentLevelPackageRequests = new List<PackageRequest>();
@@ -202,6 +204,7 @@ namespace NetworkCollapse {
         //Called whenever the player successfully completes a level.
         public void LevelComplete()
         {
+            completeSequenceInProgress = true;
             IE_LevelCoroutine = LevelCompletedSequence();
             StartCoroutine(IE_LevelCoroutine);
         }
@@ -223,9 +226,13 @@ namespace NetworkCollapse {
             StartCoroutine(IE_LevelCoroutine);
         }
 
-        //Lowers the player's health by 1. Called only by packages getting dropped - a package reaches the end of its movement path and is destroyed. If health falls to 0, LevelFailed will be called.
+        //Lowers the player's health by 1. Called only by packages getting dropped - a package reaches the end of its movement path and is destroyed. If health falls to 0, LevelFailed will be called. Packages that drop once the level is completed cost nothing.
         public void LowerHealth(Package package)
         {
+            if (completeSequenceInProgress) {
+                return;
+            }
+
             if (CurrentHealth <= 0) {
                 LevelFailed();
             }
@@ -578,6 +585,7 @@ namespace NetworkCollapse {
             UpdateDifficultyVariables();
 
             levelIsInProgress = false;
+            completeSequenceInProgress = false;
         }
 
         //Called when a player is unsuccesful and runs out of health
@@ -654,6 +662,8 @@ namespace NetworkCollapse {
             yield return new WaitForSeconds(fadeTime);
 
             levelIsInProgress = false;
+            failSequenceInProgress = false;
+            completeSequenceInProgress = false;
         }
         #endregion
     }

@@ -120,11 +120,12 @@ namespace NetworkCollapse
             GARTEZA_Util.Shuffle(requests);
 
             //populate the extras (kept getting out of range errors so just going to cheese it)
+            int spawnerCount = spawners.Count;
             for (int i = 0; i < requests.Count; i++)
             {
                 if (i >= spawners.Count)
                 {
-                    spawners.Add(spawners[i - spawners.Count]);
+                    spawners.Add(spawners[i - spawnerCount]);
                 }
             }
 

@@ -45,7 +45,7 @@ namespace NetworkCollapse {
                 // With UIAnimSpeed at 0.35, t reaches 1 after about 0.35 s of frames, for example
                 // 21 frames at 60 fps.
                 t += Time.deltaTime / uiManager.UIAnimSpeed;
-                Mathf.Clamp01(t);
+                t = Mathf.Clamp01(t);
                 transform.localScale = Vector3.Lerp(Vector3.zero, OriginalScale, animCurve.Evaluate(t));
                 yield return null;
             }
@@ -57,7 +57,7 @@ namespace NetworkCollapse {
 
             while (t > 0) {
                 t -= Time.deltaTime / uiManager.UIAnimSpeed;
-                Mathf.Clamp01(t);
+                t = Mathf.Clamp01(t);
                 transform.localScale = Vector3.Lerp(Vector3.zero, OriginalScale, animCurve.Evaluate(t));
                 yield return null;
             }

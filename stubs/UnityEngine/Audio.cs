@@ -96,6 +96,12 @@ namespace UnityEngine
         }
     }
 
+    // The DSP clock that PlayScheduled takes: the unscaled clock here.
+    public static class AudioSettings
+    {
+        public static double dspTime { get { return Time.unscaledTime; } }
+    }
+
     public class AudioListener : Behaviour
     {
         public static float volume = 1f;
