@@ -425,17 +425,19 @@ public class LevelTests
         Assert.Equal(2, Object.FindObjectsOfType<ConveyorParent>().Length);
 
         // Quit while the fail window is open: the next level still fails when its health runs out.
-        for (int i = 0; i < 600 && Hub.State("LevelFailText1") == null; i++)
-            Do("wait 0.1");
-        Assert.NotNull(Hub.State("LevelFailText1"));
+        void WaitForFailWindow()
+        {
+            for (int i = 0; i < 600 && Hub.State("LevelFailText1") == null; i++)
+                Do("wait 0.1");
+            Assert.NotNull(Hub.State("LevelFailText1"));
+        }
+        WaitForFailWindow();
         quit.GetComponent<RPC_InteractionBridgeAdvanced>().BeginInteractionEvent.Invoke();
         Do("wait 2");
         Program.PointAt(new Vector3(0f, -10f, 1f));
         ClickUntil(() => Hub.State("LevelFailText1") == null);
         Do("point Play", "click trigger");
-        for (int i = 0; i < 600 && Hub.State("LevelFailText1") == null; i++)
-            Do("wait 0.1");
-        Assert.NotNull(Hub.State("LevelFailText1"));
+        WaitForFailWindow();
     }
 
     [Fact]

@@ -59,10 +59,10 @@ namespace UnityEngine
             Log(clip, this, startTime, volume);
         }
 
-        // The DSP clock is the unscaled clock here; a time already past starts now.
+        // A time already past on the DSP clock starts now.
         public void PlayScheduled(double time)
         {
-            PlayDelayed((float)(time - UnityEngine.Time.unscaledTime));
+            PlayDelayed((float)(time - AudioSettings.dspTime));
         }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }

@@ -156,8 +156,6 @@ namespace Core.RapidPrototype
 
         IEnumerator PlayReverseAnim()
         {
-            Vector3 reverseStartPosition = this.transform.position;
-
             while (t > 0f)
             {
                 t -= Time.deltaTime / AnimDuration;
