@@ -98,7 +98,7 @@ namespace Core
 	        RightHeld = null;
 	        HandsDisabled = false;
 
-	        applicationManager = Singleton<ApplicationManager>.Instance;
+	        applicationManager = ApplicationManager.Instance;
 
 	        inputManager = applicationManager.InputManager;
 

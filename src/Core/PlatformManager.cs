@@ -93,7 +93,7 @@ namespace Core
 				SceneManager.SetActiveScene(scene);
 
 				cameraParent = Camera.main.transform.parent;
-				handManager = Singleton<HandManager>.Instance;
+				handManager = HandManager.Instance;
 
 				if (shouldManageOffset)
 				{

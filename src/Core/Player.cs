@@ -67,12 +67,12 @@ namespace Core
 
         private void OnEnable()
         {
-            platformManager = Singleton<PlatformManager>.Instance;
+            platformManager = PlatformManager.Instance;
             if (!platformManager.IsTethered)
             {
-                if (Singleton<Reticle>.Instance != null)
+                if (Reticle.Instance != null)
                 {
-                    Singleton<Reticle>.Instance.RegisterPlayer(this);
+                    Reticle.Instance.RegisterPlayer(this);
                 }
             }
         }

@@ -70,9 +70,9 @@ namespace Core
 
 		private void OnEnable()
 		{
-			platformManager = Singleton<PlatformManager>.Instance;
-			reticle = Singleton<Reticle>.Instance;
-			inputManager = Singleton<InputManager>.Instance;
+			platformManager = PlatformManager.Instance;
+			reticle = Reticle.Instance;
+			inputManager = InputManager.Instance;
 
 
 			InputManager.JoystickRPress += JoystickPressed;
@@ -145,9 +145,9 @@ namespace Core
 			{
 				if (!isRestarting)
 				{
-					if (Singleton<TeleportManager>.Instance != null)
+					if (TeleportManager.Instance != null)
 					{
-						Singleton<TeleportManager>.Instance.DisableTeleport();
+						TeleportManager.Instance.DisableTeleport();
 					}
 					isRestarting = true;
 					IE_CountdownCoroutine = RestartCountdown();
@@ -156,9 +156,9 @@ namespace Core
 			}
 			else if (!joystickDown && !triggerDown)
 			{
-				if (Singleton<TeleportManager>.Instance != null)
+				if (TeleportManager.Instance != null)
 				{
-					Singleton<TeleportManager>.Instance.EnableTeleport();
+					TeleportManager.Instance.EnableTeleport();
 				}
 			}
 			else
@@ -182,9 +182,9 @@ namespace Core
 			{
 				if (!isRestarting)
 				{
-					if (Singleton<TeleportManager>.Instance != null)
+					if (TeleportManager.Instance != null)
 					{
-						Singleton<TeleportManager>.Instance.DisableTeleport();
+						TeleportManager.Instance.DisableTeleport();
 					}
 					isRestarting = true;
 					IE_CountdownCoroutine = RestartCountdown();
@@ -193,9 +193,9 @@ namespace Core
 			}
 			else if (!joystickDown && !triggerDown)
 			{
-				if (Singleton<TeleportManager>.Instance != null)
+				if (TeleportManager.Instance != null)
 				{
-					Singleton<TeleportManager>.Instance.EnableTeleport();
+					TeleportManager.Instance.EnableTeleport();
 				}
 			}
 			else
@@ -222,7 +222,7 @@ namespace Core
 		public void ManualRestart()
 		{
 			SkipIntros = SkipIntrosOnHardRestart;
-			SceneManager.LoadScene(Singleton<ApplicationManager>.Instance.SceneToLoadOnPlay);
+			SceneManager.LoadScene(ApplicationManager.Instance.SceneToLoadOnPlay);
 		}
 
 		IEnumerator RestartCountdown()
@@ -248,7 +248,7 @@ namespace Core
 			restartParent.SetActive(false);
 			restartBarNewScale = new Vector3(0f, 1f, 1f);
 
-			SceneManager.LoadScene(Singleton<ApplicationManager>.Instance.SceneToLoadOnPlay);
+			SceneManager.LoadScene(ApplicationManager.Instance.SceneToLoadOnPlay);
 		}
 
 
@@ -281,7 +281,7 @@ namespace Core
 
 			reticle.EnableReticle();
 
-			SceneManager.LoadScene(Singleton<ApplicationManager>.Instance.SceneToLoadOnPlay);
+			SceneManager.LoadScene(ApplicationManager.Instance.SceneToLoadOnPlay);
 		}
 	}
 }

@@ -20,11 +20,11 @@ namespace Core
         /// </summary>
         public virtual void OnEnable()
         {
-            // Singleton<TeleportManager>.Instance finds the first TeleportManager in the scene.
+            // TeleportManager.Instance finds the first TeleportManager in the scene.
             // The result is cached, so later enables skip the search.
             if (teleportManager == null)
             {
-                teleportManager = Singleton<TeleportManager>.Instance;
+                teleportManager = TeleportManager.Instance;
             }
 
             // Runs on every enable, while removal happens only in OnDestroy, so an area that is
@@ -36,7 +36,7 @@ namespace Core
 
             if (platformManager == null)
             {
-                platformManager = Singleton<PlatformManager>.Instance;
+                platformManager = PlatformManager.Instance;
             }
 
             // Only the first Collider on the object is changed. Any MeshCollider on the object

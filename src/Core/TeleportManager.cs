@@ -139,10 +139,10 @@ namespace Core
         /// </summary>
         private void OnEnable()
         {
-            player = Player.Instance as Player;
-            inputManager = InputManager.Instance as InputManager;
-            platformManager = PlatformManager.Instance as PlatformManager;
-            reticle = Reticle.Instance as Reticle;
+            player = Player.Instance;
+            inputManager = InputManager.Instance;
+            platformManager = PlatformManager.Instance;
+            reticle = Reticle.Instance;
 
             teleportingDisabled = false;
 

@@ -100,12 +100,12 @@ namespace Core
         {
             if (applicationManager == null)
             {
-                applicationManager = Singleton<ApplicationManager>.Instance;
+                applicationManager = ApplicationManager.Instance;
             }
 
             if (teleportManager == null)
             {
-                teleportManager = Singleton<TeleportManager>.Instance;
+                teleportManager = TeleportManager.Instance;
                 if (teleportManager != null)
                 {
                     // Registration only runs the first time the teleport manager is found, because
@@ -116,7 +116,7 @@ namespace Core
 
             if (handManager == null)
             {
-                handManager = Singleton<HandManager>.Instance;
+                handManager = HandManager.Instance;
             }
 
             controllerOutline = GetComponentInChildren<Outline>();

@@ -25,7 +25,7 @@ namespace Core
         private void Start()
         {
             thisVRControllerParent = GetComponentInParent<VRController>();
-            handManager = Singleton<HandManager>.Instance;
+            handManager = HandManager.Instance;
 
             // The null guard means the highlight child is built only once, even if Start logic
             // runs again.

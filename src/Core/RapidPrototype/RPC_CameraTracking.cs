@@ -85,9 +85,9 @@ namespace Core.RapidPrototype
                 constrainY = rpcManager.ConstrainY;
             }
 
-            if (Singleton<RPCUpdateManager>.Instance != null)
+            if (RPCUpdateManager.Instance != null)
             {
-                Singleton<RPCUpdateManager>.Instance.AddCameraTrackingComponent(this);
+                RPCUpdateManager.Instance.AddCameraTrackingComponent(this);
             }
 
             adjustedOffset = new Vector3(offsetFromCenter.x, offsetFromCenter.y, 0f);
@@ -107,9 +107,9 @@ namespace Core.RapidPrototype
 
         private void OnDisable()
         {
-            if (Singleton<RPCUpdateManager>.Instance != null)
+            if (RPCUpdateManager.Instance != null)
             {
-                Singleton<RPCUpdateManager>.Instance.RemoveCameraTrackingComponent(this);
+                RPCUpdateManager.Instance.RemoveCameraTrackingComponent(this);
             }
         }
 

@@ -54,14 +54,14 @@ namespace Core.RapidPrototype
                     {
                         if (parentPackage.IsWifiPackage != handManager.LeftIsHoldingWifiPackages)
                         {
-                            Singleton<NetworkCollapse.SoundManager>.Instance.PlayIncorrectSFX(2f);
+                            NetworkCollapse.SoundManager.Instance.PlayIncorrectSFX(2f);
                             parentPackage.TogglePackageUI(false, true, false);
                             return;
                         }
 
                         if (handManager.MultiLeftHeld.Count >= handManager.MaxHeldPackagesAtOnce)
                         {
-                            Singleton<NetworkCollapse.SoundManager>.Instance.PlayIncorrectSFX(2f);
+                            NetworkCollapse.SoundManager.Instance.PlayIncorrectSFX(2f);
                             parentPackage.TogglePackageUI(true, false, false);
                             return;
                         }
@@ -74,14 +74,14 @@ namespace Core.RapidPrototype
                     {
                         if (parentPackage.IsWifiPackage != handManager.RightIsHoldingWifiPackages)
                         {
-                            Singleton<NetworkCollapse.SoundManager>.Instance.PlayIncorrectSFX(2f);
+                            NetworkCollapse.SoundManager.Instance.PlayIncorrectSFX(2f);
                             parentPackage.TogglePackageUI(false, true, false);
                             return;
                         }
 
                         if (handManager.MultiRightHeld.Count >= handManager.MaxHeldPackagesAtOnce)
                         {
-                            Singleton<NetworkCollapse.SoundManager>.Instance.PlayIncorrectSFX(2f);
+                            NetworkCollapse.SoundManager.Instance.PlayIncorrectSFX(2f);
                             parentPackage.TogglePackageUI(true, false, false);
                             return;
                         }

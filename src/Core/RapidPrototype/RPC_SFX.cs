@@ -82,7 +82,7 @@ namespace Core.RapidPrototype
 
         private void OnEnable()
         {
-            player = Singleton<Player>.Instance;
+            player = Player.Instance;
             if(player != null)
                 audioSource = player.SFXAudioSource;
 
