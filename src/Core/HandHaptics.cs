@@ -73,8 +73,6 @@ namespace Core
         {
             currViveCheckCount++;
             // Dynamically assign Vive controller ids.
-            uint deviceIndex = 0;
-            int foundCount = 0;
             ETrackedPropertyError error = 0;
 
             for (uint i = 0; i < 16u; ++i)
@@ -84,16 +82,15 @@ namespace Core
 
                 if (sb.ToString().Contains(controllerStringToCheck))
                 {
-                    deviceIndex = i;
-                    foundCount = (int)deviceIndex;
+                    int deviceIndex = (int)i;
 
                     if (Valve.VR.OpenVR.System.GetControllerRoleForTrackedDeviceIndex(i) == ETrackedControllerRole.LeftHand)
                     {
-                        viveLeft = foundCount;
+                        viveLeft = deviceIndex;
                     }
                     else if (Valve.VR.OpenVR.System.GetControllerRoleForTrackedDeviceIndex(i) == ETrackedControllerRole.RightHand)
                     {
-                        viveRight = foundCount;
+                        viveRight = deviceIndex;
                     }
                 }
             }

@@ -254,7 +254,7 @@ namespace Core
             HideTeleportAreas();
 
             // Seeds the current scale from the marker's x scale.
-            invalidMarkerCurrentScale = InvalidMarker.transform.localScale.x;
+            invalidMarkerCurrentScale = InvalidMarker.localScale.x;
         }
 
         public void AddTeleportArea(TeleportAreaBase teleportAreaToAdd)
@@ -490,7 +490,7 @@ namespace Core
                             targetDirection = Vector3.up;
                         }
                         invalidMarkerTargetRotation = Quaternion.FromToRotation(Vector3.up, targetDirection);
-                        InvalidMarker.transform.rotation = Quaternion.Slerp(InvalidMarker.transform.rotation, invalidMarkerTargetRotation, 0.25f);
+                        InvalidMarker.rotation = Quaternion.Slerp(InvalidMarker.rotation, invalidMarkerTargetRotation, 0.25f);
                     }
 
                     if (DynamicScaling)
