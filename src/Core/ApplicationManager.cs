@@ -26,7 +26,7 @@ namespace Core
         public string SceneToLoadOnPlay { get; private set; }
 
         /// <summary>
-        /// Provide access to the PlatformManager to the public. This allows us to call the internal properties the _Data package carries.
+        /// Provide access to the PlatformManager to the public. This allows us to call the internal properties the PlatformManager carries.
         /// </summary>
         public PlatformManager PlatformManager { get { return platformManagerRef; } }
 

@@ -56,7 +56,7 @@ namespace Core.RapidPrototype
         
         private Vector3 faceCameraVel = Vector3.zero;
 
-        private Vector3 inViewFwd = Vector3.zero;
+        private Vector3 inViewTargetPosition = Vector3.zero;
 
         private Vector3 inViewVel = Vector3.zero;
 
@@ -150,8 +150,8 @@ namespace Core.RapidPrototype
                 {
                     if (inViewInterpolate)
                     {
-                        inViewFwd = cameraTransform.position + (cameraTransform.rotation * adjustedOffset) + (cameraTransform.forward * distanceFromCamera);
-                        transform.position = Vector3.SmoothDamp(transform.position, inViewFwd, ref inViewVel, inViewInterpolationTime);
+                        inViewTargetPosition = cameraTransform.position + (cameraTransform.rotation * adjustedOffset) + (cameraTransform.forward * distanceFromCamera);
+                        transform.position = Vector3.SmoothDamp(transform.position, inViewTargetPosition, ref inViewVel, inViewInterpolationTime);
                     }
                     else
                     {

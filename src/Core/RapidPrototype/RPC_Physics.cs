@@ -208,7 +208,7 @@ namespace Core.RapidPrototype
 
             transform.position += timeDelta * velocity;
 
-            angle = 57.29578f * angularVelocity.magnitude;
+            angle = Mathf.Rad2Deg * angularVelocity.magnitude;
             axis = angularVelocity.normalized;
             transform.rotation = Quaternion.AngleAxis(angle * timeDelta, axis) * transform.rotation;
         }
