@@ -138,11 +138,11 @@ public class MobileReactor : MonoBehaviour
     void Update ()
     {
         OVRInput.Update();
-        coordText.text = Singleton<InputManager>.Instance.ActiveMobileController.ToString();
+        coordText.text = InputManager.Instance.ActiveMobileController.ToString();
         coordText2.text = OVRPlugin.productName;
-        if (Singleton<InputManager>.Instance.MobileControllerIsTracking)
+        if (InputManager.Instance.MobileControllerIsTracking)
         {
-            coordText3.text = Singleton<InputManager>.Instance.ConnectedGearVRController.ToString();
+            coordText3.text = InputManager.Instance.ConnectedGearVRController.ToString();
         }
         else
         {

@@ -54,8 +54,8 @@ namespace NetworkCollapse
 
         private void OnEnable()
         {
-            levelManager = Singleton<LevelManager>.Instance;
-            packageManager = Singleton<PackageManager>.Instance;
+            levelManager = LevelManager.Instance;
+            packageManager = PackageManager.Instance;
 
             overlappingPackage = null;
         }

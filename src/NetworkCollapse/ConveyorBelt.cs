@@ -18,7 +18,7 @@ namespace NetworkCollapse
 
         private void OnEnable()
         {
-            conveyorManager = Singleton<ConveyorManager>.Instance;
+            conveyorManager = ConveyorManager.Instance;
             if (conveyorManager)
             {
                 conveyorManager.RegisterConveyorBelt(this);

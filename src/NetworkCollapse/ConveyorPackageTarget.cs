@@ -87,10 +87,10 @@ namespace NetworkCollapse
         private void OnEnable()
         {
             // Singletons are looked up only on the first enable and reused afterwards.
-            if (handManager == null) { handManager = Core.Singleton<HandManager>.Instance; }
-            if (handHaptics == null) { handHaptics = Core.Singleton<HandHaptics>.Instance; }
-            if (soundManager == null) { soundManager = Core.Singleton<SoundManager>.Instance; }
-            if (levelManager == null) { levelManager = Core.Singleton<LevelManager>.Instance; }
+            if (handManager == null) { handManager = HandManager.Instance; }
+            if (handHaptics == null) { handHaptics = HandHaptics.Instance; }
+            if (soundManager == null) { soundManager = SoundManager.Instance; }
+            if (levelManager == null) { levelManager = LevelManager.Instance; }
 
             ToggleVisual(false);
             ToggleUnselectedVisual();

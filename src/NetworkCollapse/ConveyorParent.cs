@@ -51,12 +51,12 @@ namespace NetworkCollapse
 
             if (soundManager == null)
             {
-                soundManager = Core.Singleton<SoundManager>.Instance;
+                soundManager = SoundManager.Instance;
             }
 
             if (levelManager == null)
             {
-                levelManager = Core.Singleton<LevelManager>.Instance;
+                levelManager = LevelManager.Instance;
             }
             
             foreach (MeshRenderer renderer in visualMeshRenderers)

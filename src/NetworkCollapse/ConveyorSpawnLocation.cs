@@ -11,7 +11,7 @@ namespace NetworkCollapse
         private void OnEnable()
         {
             visualMesh.SetActive(false);
-            Core.Singleton<SpawnManager>.Instance.RegisterConveyorSpawnLocation(transform);
+            SpawnManager.Instance.RegisterConveyorSpawnLocation(transform);
         }
     }
 }

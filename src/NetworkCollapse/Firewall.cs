@@ -9,8 +9,8 @@ namespace NetworkCollapse
         
         private void OnEnable()
         {
-            levelManager = Core.Singleton<LevelManager>.Instance;
-            packageManager = Core.Singleton<PackageManager>.Instance;
+            levelManager = LevelManager.Instance;
+            packageManager = PackageManager.Instance;
         }
 
         private void OnTriggerEnter(Collider col)

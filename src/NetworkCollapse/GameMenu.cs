@@ -47,7 +47,7 @@ namespace NetworkCollapse
             
             ResetOptions();
             
-            if (Core.Singleton<PlatformManager>.Instance.IsOculusGo)
+            if (PlatformManager.Instance.IsOculusGo)
             {
                 controlsMaterial.SetTexture("_MainTex", controlsTextures[1]);
             }
@@ -66,8 +66,8 @@ namespace NetworkCollapse
 
         private void Start()
         {
-            levelManager = Core.Singleton<LevelManager>.Instance;
-            soundManager = Core.Singleton<SoundManager>.Instance;
+            levelManager = LevelManager.Instance;
+            soundManager = SoundManager.Instance;
         }
 
         public void InitializeMenu()
@@ -152,7 +152,7 @@ namespace NetworkCollapse
                     ToggleGameMenu(true, 4, false, false);
                     break;
                 case MenuOption.Restart:
-                    Core.Singleton<RestartDemo>.Instance.ManualRestart();
+                    RestartDemo.Instance.ManualRestart();
                     break;
                 case MenuOption.Back:
                     ToggleGameMenu(true, 0, false, false);
@@ -207,7 +207,7 @@ namespace NetworkCollapse
         {
             if (soundManager == null)
             {
-                soundManager = Core.Singleton<SoundManager>.Instance;
+                soundManager = SoundManager.Instance;
             }
 
             if (sfxEnabled)
@@ -244,7 +244,7 @@ namespace NetworkCollapse
         {
             if (soundManager == null)
             {
-                soundManager = Core.Singleton<SoundManager>.Instance;
+                soundManager = SoundManager.Instance;
             }
             
             if (voiceEnabled)
@@ -282,7 +282,7 @@ namespace NetworkCollapse
             sfxEnabled = true;
             voiceEnabled = true;
             AudioListener.volume = 1f;
-            Core.Singleton<SoundManager>.Instance.ToggleVoiceOverOption(voiceEnabled);
+            SoundManager.Instance.ToggleVoiceOverOption(voiceEnabled);
             optionMenuMaterial.SetTexture("_MainTex", optionMenuTextures[0]);
         }
     }

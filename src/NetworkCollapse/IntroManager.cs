@@ -39,8 +39,8 @@ namespace NetworkCollapse
         private void OnEnable()
         {
             uiScaler = textWindow.gameObject.GetComponent<UIScaler>();
-            soundManager = Core.Singleton<SoundManager>.Instance;
-            uiManager = Core.Singleton<UIManager>.Instance;
+            soundManager = SoundManager.Instance;
+            uiManager = UIManager.Instance;
 
             textWindow.SetActive(false);
             foreach (GameObject text in introTexts)
@@ -55,10 +55,10 @@ namespace NetworkCollapse
 
             if (!skipIntro)
             {
-                if (Core.Singleton<Core.RestartDemo>.Instance.SkipIntros)
+                if (Core.RestartDemo.Instance.SkipIntros)
                 {
                     logo.HideLogo();
-                    Core.Singleton<GameMenu>.Instance.InitializeMenu();
+                    GameMenu.Instance.InitializeMenu();
                     soundManager.FadeInLevelMusic();
                     gameObject.SetActive(false);
                     return;
@@ -70,7 +70,7 @@ namespace NetworkCollapse
             }
 
             logo.HideLogo();
-            Core.Singleton<GameMenu>.Instance.InitializeMenu();
+            GameMenu.Instance.InitializeMenu();
             soundManager.FadeInLevelMusic();
             gameObject.SetActive(false);
         }
@@ -97,7 +97,7 @@ namespace NetworkCollapse
             
             if (uiManager == null)
             {
-                uiManager = Core.Singleton<UIManager>.Instance;
+                uiManager = UIManager.Instance;
             }
             uiAnimSpeed = uiManager.UIAnimSpeed;
             
@@ -142,7 +142,7 @@ namespace NetworkCollapse
             
             yield return new WaitForSeconds(0.25f);
             
-            Core.Singleton<GameMenu>.Instance.InitializeMenu();
+            GameMenu.Instance.InitializeMenu();
             
             yield return new WaitForSeconds(0.5f);
             

@@ -93,8 +93,8 @@ namespace NetworkCollapse
 
         private void OnEnable()
         {
-            wifiTarget = Singleton<WIFITarget>.Instance;
-            packageManager = Singleton<PackageManager>.Instance;
+            wifiTarget = WIFITarget.Instance;
+            packageManager = PackageManager.Instance;
             if (packageManager)
             {
                 packageManager.RegisterPackage(this);
@@ -102,7 +102,7 @@ namespace NetworkCollapse
 
             if (levelManager == null)
             {
-                levelManager = Singleton<LevelManager>.Instance;
+                levelManager = LevelManager.Instance;
             }
 
             if (attachedPickup == null)
@@ -112,12 +112,12 @@ namespace NetworkCollapse
 
             if (handManager == null)
             {
-                handManager = Singleton<Core.HandManager>.Instance;
+                handManager = Core.HandManager.Instance;
             }
 
             if (soundManager == null)
             {
-                soundManager = Singleton<SoundManager>.Instance;
+                soundManager = SoundManager.Instance;
             }
 
             if (thisRBD == null)
@@ -320,7 +320,7 @@ namespace NetworkCollapse
         {
             if (byFirewall)
             {
-                var fw_impact_PFX = Singleton<PoolManager>.Instance.PFXPackageBurnPool.GetPooledObject();
+                var fw_impact_PFX = PoolManager.Instance.PFXPackageBurnPool.GetPooledObject();
                 fw_impact_PFX.transform.position = transform.position + new Vector3 (0f, 0.35f, 0f);
                 fw_impact_PFX.SetActive(true);
 
@@ -330,13 +330,13 @@ namespace NetworkCollapse
 
             if (byAntivirus)
             {
-                var av_impact_PFX = Singleton<PoolManager>.Instance.PFXPackageBlockedPool.GetPooledObject();
+                var av_impact_PFX = PoolManager.Instance.PFXPackageBlockedPool.GetPooledObject();
                 av_impact_PFX.transform.position = spawnConveyor.AntivirusFXSpawnPoint.position;
                 av_impact_PFX.transform.rotation = spawnConveyor.AntivirusFXSpawnPoint.rotation;
                 av_impact_PFX.SetActive(true);
 
                 // Start Spawn PFX
-                var pfxGO = Singleton<PoolManager>.Instance.PFXWiFiSpawnPool.GetPooledObject();
+                var pfxGO = PoolManager.Instance.PFXWiFiSpawnPool.GetPooledObject();
                 pfxGO.SetActive(true);
                 pfxGO.GetComponent<PFXHandler>().SetPSimVars(transform.position, transform.localRotation, PackageColor);
 
@@ -435,8 +435,8 @@ namespace NetworkCollapse
                 thisRBD.AddForce(Physics.gravity * -0.4f);
                 yield return null;
             }
-            Singleton<LevelManager>.Instance.PackageSuccessfullyDespawned(this);
-            var pfxGO = Singleton<PoolManager>.Instance.PFXDissolvePool.GetPooledObject();
+            LevelManager.Instance.PackageSuccessfullyDespawned(this);
+            var pfxGO = PoolManager.Instance.PFXDissolvePool.GetPooledObject();
             pfxGO.SetActive(true);
             pfxGO.GetComponent<PackageDissolveHandler>().SetPSimVars(transform.position, transform.localScale, PackageColor);
             levelManager.SoundManager.PlayWiFiExplodeSFX(1f, transform.position);

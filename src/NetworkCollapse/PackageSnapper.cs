@@ -42,8 +42,8 @@ namespace NetworkCollapse
         private void OnEnable()
         {
             isSnapping = false;
-            soundManager = Singleton<SoundManager>.Instance;
-            handManager = Singleton<Core.HandManager>.Instance;
+            soundManager = SoundManager.Instance;
+            handManager = Core.HandManager.Instance;
             ConveyorPackageTarget.TargetClickedOn += TargetClickedOn;
             pickup = GetComponent<Core.RapidPrototype.RPC_Pickup>();
         }

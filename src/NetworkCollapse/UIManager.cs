@@ -99,8 +99,8 @@ namespace NetworkCollapse {
         public static event UIEvent UIWindowActive = delegate (bool b) { };
 
         private void OnEnable() {
-            levelManager = Singleton<LevelManager>.Instance;
-            soundManager = Singleton<SoundManager>.Instance;
+            levelManager = LevelManager.Instance;
+            soundManager = SoundManager.Instance;
 
             uiScaler = textWindow.gameObject.GetComponent<UIScaler>();
 

@@ -24,7 +24,7 @@ namespace NetworkCollapse {
         }
 
         private void OnEnable() {
-            uiManager = Singleton<UIManager>.Instance;
+            uiManager = UIManager.Instance;
         }
 
         public void ScaleUIUp() {

@@ -45,15 +45,15 @@ namespace NetworkCollapse {
         /// </summary>
         private void OnEnable() {
             if (levelManager == null) {
-                levelManager = Singleton<LevelManager>.Instance;
+                levelManager = LevelManager.Instance;
             }
 
             if (poolManager == null) {
-                poolManager = Singleton<PoolManager>.Instance;
+                poolManager = PoolManager.Instance;
             }
 
             if (soundManager == null) {
-                soundManager = Singleton<SoundManager>.Instance;
+                soundManager = SoundManager.Instance;
             }
 
             textMeshRenderer = healthText.GetComponent<MeshRenderer>();
@@ -197,7 +197,7 @@ namespace NetworkCollapse {
         /// </summary>
         public void PlayGunSuckSound() {
             if (soundManager == null) {
-                soundManager = Singleton<SoundManager>.Instance;
+                soundManager = SoundManager.Instance;
             }
 
             AudioClip ac = soundManager.GunSuckSFX[Random.Range(0, soundManager.GunSuckSFX.Count)];
@@ -207,7 +207,7 @@ namespace NetworkCollapse {
 
         public void PlayGunBlowSound() {
             if (soundManager == null) {
-                soundManager = Singleton<SoundManager>.Instance;
+                soundManager = SoundManager.Instance;
             }
 
             AudioClip ac = soundManager.GunBlowSFX[Random.Range(0, soundManager.GunBlowSFX.Count)];

@@ -16,8 +16,8 @@ namespace NetworkCollapse {
 
         private void OnEnable() {
             targetMesh.enabled = false;
-            handManager = Singleton<HandManager>.Instance;
-            levelManager = Singleton<LevelManager>.Instance;
+            handManager = HandManager.Instance;
+            levelManager = LevelManager.Instance;
         }
 
         private void OnTriggerEnter(Collider col) {
