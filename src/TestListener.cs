@@ -87,32 +87,32 @@ public class TestListener : MonoBehaviour
         print("JOYSTICK LEFT");
     }
 
-    private void InputManager_GripLPress(bool b)
+    private void InputManager_GripLPress(bool IsPressed)
     {
         print("GRIP LEFT");
     }
 
-    private void InputManager_GripRPress(bool b)
+    private void InputManager_GripRPress(bool IsPressed)
     {
         print("GRIP RIGHT");
     }
 
-    private void InputManager_TriggerLPress(bool bs)
+    private void InputManager_TriggerLPress(bool IsPressed)
     {
         print("TRIGGER LEFT");
     }
 
-    private void InputManager_TriggerRPress(bool b)
+    private void InputManager_TriggerRPress(bool IsPressed)
     {
         print("TRIGGER RIGHT");
     }
 
-    private void InputManager_MenuLPress(bool b)
+    private void InputManager_MenuLPress(bool IsPressed)
     {
         print("MENU LEFT");
     }
 
-    private void InputManager_MenuRPress(bool b)
+    private void InputManager_MenuRPress(bool IsPressed)
     {
         print("MENU RIGHT");
     }

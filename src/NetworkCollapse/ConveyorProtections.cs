@@ -54,7 +54,7 @@ namespace NetworkCollapse
             ProtectionsManager.FirewallDeployed += ProtectionsManager_FirewallDeployed;
             ProtectionsManager.AntivirusDeployed += ProtectionsManager_AntivirusDeployed;
 
-            //Turns off the panel collider when a UI window is open, causing the button inputs to respond
+            //Puts the panel collider up while a UI window is open, so the buttons behind it get no input
             UIManager.UIWindowActive += UIManager_UIWindowActive;
         }
 
@@ -84,10 +84,10 @@ namespace NetworkCollapse
                 ToggleFirewall(false);
         }
 
-        private void UIManager_UIWindowActive(bool isActive)
+        private void UIManager_UIWindowActive(bool sequenceFinished)
         {
             if (panelCollider)
-                panelCollider.SetActive(!isActive);
+                panelCollider.SetActive(!sequenceFinished);
         }
         #endregion
 

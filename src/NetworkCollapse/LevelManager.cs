@@ -289,13 +289,13 @@ namespace NetworkCollapse {
                 LevelComplete();
             }
             else {
-                int oneCount = 0;
+                int unfinishedRequestCount = 0;
                 foreach (int remainingCount in CurrentLevelRemainingPackages) {
                     if (remainingCount != 0) {
-                        oneCount++;
+                        unfinishedRequestCount++;
                     }
                 }
-                if (oneCount == 1) {
+                if (unfinishedRequestCount == 1) {
                     OnlyOneRequestRemaining?.Invoke();
                 }
             }
@@ -396,7 +396,7 @@ namespace NetworkCollapse {
                 float additionalRequestAmount = UnityEngine.Random.Range(1f, Mathf.Floor(CurrentDifficultyLevel * 0.5f) - 1f);
                 if (additionalRequestAmount != 0) {
                     for (int i = 0; i < additionalRequestAmount; i++) {
-                        int randomColor = 0;
+                        int randomColorIndex = 0;
                         int randomChanceForWifi = 0;
                         bool isWifiRequest = false;
 
@@ -410,11 +410,11 @@ namespace NetworkCollapse {
                         //0-1 would be requests of SmallRequestColors[0] and SmallRequestColors[1] AT LEAST.
                         //2-3 would be requests of MediumRequestColors[0] and MediumRequestColors[1] AT LEAST.
                         //Add more else if-blocks to extend if more color schemes are added.
-                        randomColor = UnityEngine.Random.Range(0, 4);
-                        if (randomColor < 2) {
-                            CurrentLevelPackageRequests.Add(new PackageRequest(SmallRequestColors[randomColor], (int)UnityEngine.Random.Range(smallRequestSizeRange.x, smallRequestSizeRange.y), CurrentLevelPackageRequests.Count, isWifiRequest, false));
-                        }else if (randomColor >= 2 && randomColor < 4) {
-                            CurrentLevelPackageRequests.Add(new PackageRequest(MediumRequestColors[randomColor - 2], (int)UnityEngine.Random.Range(mediumRequestSizeRange.x, mediumRequestSizeRange.y), CurrentLevelPackageRequests.Count, isWifiRequest, false));
+                        randomColorIndex = UnityEngine.Random.Range(0, 4);
+                        if (randomColorIndex < 2) {
+                            CurrentLevelPackageRequests.Add(new PackageRequest(SmallRequestColors[randomColorIndex], (int)UnityEngine.Random.Range(smallRequestSizeRange.x, smallRequestSizeRange.y), CurrentLevelPackageRequests.Count, isWifiRequest, false));
+                        }else if (randomColorIndex >= 2 && randomColorIndex < 4) {
+                            CurrentLevelPackageRequests.Add(new PackageRequest(MediumRequestColors[randomColorIndex - 2], (int)UnityEngine.Random.Range(mediumRequestSizeRange.x, mediumRequestSizeRange.y), CurrentLevelPackageRequests.Count, isWifiRequest, false));
                         }
                     }
                 }

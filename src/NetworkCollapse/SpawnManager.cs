@@ -333,9 +333,9 @@ namespace NetworkCollapse
             //decide which spawner to spawn the dos from
             if (levelManager.CurrentDifficultyLevel >= levelManager.DifficultyToAddDOS)
             {
-                int rand = UnityEngine.Random.Range(0, packageSpawners.Count);
-                float randTime = UnityEngine.Random.Range(levelManager.DOSAttackDelay.x, levelManager.DOSAttackDelay.y);
-                packageSpawners[rand].WillHaveDOSAttack(randTime);
+                int dosSpawnerIndex = UnityEngine.Random.Range(0, packageSpawners.Count);
+                float dosAttackDelay = UnityEngine.Random.Range(levelManager.DOSAttackDelay.x, levelManager.DOSAttackDelay.y);
+                packageSpawners[dosSpawnerIndex].WillHaveDOSAttack(dosAttackDelay);
             }
 
         }
@@ -373,19 +373,19 @@ namespace NetworkCollapse
             }
         }
 
-        public void RegisterPackageSpawner(PackageSpawner packegSpawnerToRegister)
+        public void RegisterPackageSpawner(PackageSpawner packageSpawnerToRegister)
         {
-            if (!packageSpawners.Contains(packegSpawnerToRegister))
+            if (!packageSpawners.Contains(packageSpawnerToRegister))
             {
-                packageSpawners.Add(packegSpawnerToRegister);
+                packageSpawners.Add(packageSpawnerToRegister);
             }
         }
 
-        public void UnregisterPackageSpawner(PackageSpawner packegSpawnerToUnregister)
+        public void UnregisterPackageSpawner(PackageSpawner packageSpawnerToUnregister)
         {
-            if (packageSpawners.Contains(packegSpawnerToUnregister))
+            if (packageSpawners.Contains(packageSpawnerToUnregister))
             {
-                packageSpawners.Remove(packegSpawnerToUnregister);
+                packageSpawners.Remove(packageSpawnerToUnregister);
             }
         }
     }
