@@ -15,7 +15,7 @@ using Core;
 
 namespace NetworkCollapse {
     public class UIManager : Singleton<UIManager> {
-        [HeaderAttribute("Request Board UI")]
+        [Header("Request Board UI")]
         [SerializeField] private TextMesh levelText;
         [SerializeField] private GameObject uiBoard;
         /// <summary>
@@ -31,7 +31,7 @@ namespace NetworkCollapse {
         /// UIAnimSpeed is the open or close time in seconds: UIScaler divides frame time by it, and
         /// WindowSequence waits for it plus a margin.
         /// </summary>
-        [HeaderAttribute("Level UI")]
+        [Header("Level UI")]
         [SerializeField] public float UIAnimSpeed = 0.35f;
         /// <summary>
         /// Each list is one sequence, and its windows are shown one at a time, in list order, with
@@ -92,7 +92,7 @@ namespace NetworkCollapse {
         /// <summary>
         /// The event starts with an empty handler, so raising it never needs a null check.
         /// </summary>
-        public delegate void UIEvent(bool isActive);
+        public delegate void UIEvent(bool sequenceFinished);
         /// <summary>
         /// Invoked when UI sequence has started (false) or ended (true)
         /// </summary>
@@ -102,7 +102,7 @@ namespace NetworkCollapse {
             levelManager = LevelManager.Instance;
             soundManager = SoundManager.Instance;
 
-            uiScaler = textWindow.gameObject.GetComponent<UIScaler>();
+            uiScaler = textWindow.GetComponent<UIScaler>();
 
             ToggleAllLevelUI(false);
 
