@@ -38,7 +38,7 @@ namespace NetworkCollapse
 
         private void OnEnable()
         {
-            uiScaler = textWindow.gameObject.GetComponent<UIScaler>();
+            uiScaler = textWindow.GetComponent<UIScaler>();
             soundManager = SoundManager.Instance;
             uiManager = UIManager.Instance;
 

@@ -340,8 +340,7 @@ namespace NetworkCollapse
                 pfxGO.SetActive(true);
                 pfxGO.GetComponent<PFXHandler>().SetPSimVars(transform.position, transform.localRotation, PackageColor);
 
-                var blockSFX = soundManager.AntivirusBlockSFX;
-                AudioSource.PlayClipAtPoint(blockSFX, transform.position, 0.2f);
+                AudioSource.PlayClipAtPoint(soundManager.AntivirusBlockSFX, transform.position, 0.2f);
             }
         }
 

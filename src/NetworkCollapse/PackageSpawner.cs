@@ -96,8 +96,8 @@ namespace NetworkCollapse
         }
 
         #region Coroutines
-        private System.Collections.IEnumerator ie_spawnCoroutine;
-        private System.Collections.IEnumerator IE_SpawnCoroutine
+        private IEnumerator ie_spawnCoroutine;
+        private IEnumerator IE_SpawnCoroutine
         {
             get { return ie_spawnCoroutine; }
             set
@@ -112,8 +112,8 @@ namespace NetworkCollapse
                 }
             }
         }
-        private System.Collections.IEnumerator ie_attackCoroutine;
-        private System.Collections.IEnumerator IE_AttackCoroutine
+        private IEnumerator ie_attackCoroutine;
+        private IEnumerator IE_AttackCoroutine
         {
             get { return ie_attackCoroutine; }
             set
@@ -229,7 +229,7 @@ namespace NetworkCollapse
         /// <summary>
         /// Resumes package spawning after DOS attack
         /// </summary>
-        public void CanResumeSpawning()
+        public void ResumeSpawning()
         {
             IE_SpawnCoroutine = ResumePackageSpawning();
             StartCoroutine(IE_SpawnCoroutine);
@@ -400,8 +400,7 @@ namespace NetworkCollapse
             packagesAreSpawning = false;
             packageSpawningPaused = true;
 
-            int attackSize = (int)Random.Range(LevelManager.Instance.DOSAttackSize.x, LevelManager.Instance.DOSAttackSize.y);
-            int dosPacksRemaining = attackSize;
+            int dosPacksRemaining = (int)Random.Range(LevelManager.Instance.DOSAttackSize.x, LevelManager.Instance.DOSAttackSize.y);
 
             while (dosPacksRemaining > 0)
             {
@@ -422,7 +421,7 @@ namespace NetworkCollapse
             packageSpawningPaused = false;
 
             conveyorParent.PlayDOSEndedAlert();
-            CanResumeSpawning();
+            ResumeSpawning();
         }
         #endregion
     }

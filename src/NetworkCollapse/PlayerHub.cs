@@ -1,5 +1,4 @@
 using Core;
-using Core.RapidPrototype;
 using UnityEngine;
 
 namespace NetworkCollapse
@@ -24,8 +23,6 @@ namespace NetworkCollapse
 
             if (pack)
             {
-                RPC_Pickup rpc_pickup = pack.GetComponent<RPC_Pickup>();
-
                 if (pack.transform != handManager.LeftHeld && pack.transform != handManager.RightHeld)
                 {
                     pack.TogglePackagePickup(false);
