@@ -193,6 +193,9 @@ public class HubTests
         Hub.Do("click tap");
         Assert.NotNull(Hub.State("OptionsMenu"));
         Assert.Null(Hub.State("MainMenu"));
+        Hub.Do("look Back");
+        Hub.Do("click tap");
+        Assert.Null(Hub.State("highlighted: Options")); // the tap's release re-shows the reticle and keeps tracking
 
         Hub.Do("controller on");
         Assert.Null(Hub.State("Reticle"));

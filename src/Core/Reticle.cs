@@ -371,8 +371,9 @@ namespace Core
 
         /// <summary>
         /// The flag is set before the last gazed interactable is removed, so its HideSelfHighlight
-        /// call receives false. The stored hotspot and ReticleHitTransform keep their last values
-        /// because Update stops.
+        /// call receives false. The gazed interactable is then cleared, so once the reticle is
+        /// shown again the next Update re-adds whatever is gazed at. The stored hotspot and
+        /// ReticleHitTransform keep their last values because Update stops.
         /// </summary>
         public void DisableReticle()
         {
@@ -382,16 +383,16 @@ namespace Core
             {
                 RemoveInteractable(reticleLastHitInteractable);
             }
+            reticleHitInteractable = null;
         }
 
         /// <summary>
-        /// Clears the flag and the last gazed interactable and shows the canvas; the next Update
-        /// resumes tracking from a fresh hit.
+        /// Only clears the flag and shows the canvas, so a call while the reticle is shown, as on
+        /// each tap release, changes nothing; the next Update resumes tracking.
         /// </summary>
         public void EnableReticle()
         {
             interactionsDisabled = false;
-            reticleHitInteractable = null;
             ReticleCanvas.gameObject.SetActive(true);
         }
 
